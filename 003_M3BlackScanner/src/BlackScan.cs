@@ -1,0 +1,685 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+using AllaRia.ScanLib;
+
+using ImagerNet;
+
+using SystemNet;
+
+namespace M3BlackScanner
+{
+    class TerminalInfo : iTerminalInfo
+    {
+        string sn = string.Empty;
+
+        public override string GetSerialNumber()
+        {
+            SystemNet.SystemNet sys = new SystemNet.SystemNet();
+
+            sn = sys.GetSerialNumber();
+
+            return sn;
+        }
+
+        private static string GetCurrentDirectory()
+        {
+            return System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName); // this will NOT change
+        }
+    }
+
+    public class Logger
+    {
+        private static string LogFilePath = "\\Program Files\\AllaRia 2\\M3BlackScanner.log";
+
+        public static void LogMessage(string strMsg)
+        {
+            string path = LogFilePath;
+        }
+
+    }
+
+   public class Scanner : AllaRia.ScanLib.iBarScan, IDisposable
+    {
+        private const int m_nHotKeyCE = 0x85;
+       private const int m_nHotKeyWM = 0x7D;
+
+        private System.Threading.ManualResetEvent waitHandle = new System.Threading.ManualResetEvent(false);
+       private bool isWaitingEvents = false;
+        /// <summary>
+        /// The imager is static and shared by all instances; only the newest Scanner owns it, as
+        /// tracked by _DisposePrev.
+        /// </summary>
+        private static Imager _scanner = null;
+        private static Scanner _DisposePrev = null;
+        private static Scanner FirstObject = null;
+        private bool _isOpened;
+        private int _timeout;
+        private static int ObjectCounter = 0;
+        private bool hr_Enabled = false;
+
+        public AllaRia.ScanLib.ScanData setCurrentData
+        {
+            set { currentData = value; }
+        }
+        
+        /// <summary>
+        /// The finalizer disposes the shared imager once the live-object count drops to zero or
+        /// below.
+        /// </summary>
+        ~Scanner()
+        {
+            ObjectCounter--;
+
+            Logger.LogMessage("~Scanner()" + Convert.ToString(ObjectCounter));
+
+            if (ObjectCounter <= 0)
+            {
+                Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Each new instance disposes the previous owner, opens a fresh imager, registers the hot
+        /// key, turns every symbology off and then subscribes to data events.
+        /// </summary>
+        public Scanner()
+        {
+            ObjectCounter++;
+
+            Logger.LogMessage("Scanner()" + Convert.ToString(ObjectCounter));
+
+            // The previous owner is disposed before _scanner is replaced, so its Dispose still
+            // closes the old imager rather than the new one.
+            if (_scanner != null && _DisposePrev != null)
+            {
+                _DisposePrev.Dispose();
+                _DisposePrev = null;
+            }
+            
+            _scanner = new Imager();
+
+            _DisposePrev = this;
+
+            Open();
+
+            _scanner.RegHotKey(1, m_nHotKeyWM, true);
+
+            DisableAll();
+
+            _scanner.ImagerDataEvent += new ImagerDataDelegate(_scanner_ImagerDataEvent);
+        }
+
+        /// <summary>
+        /// Raises OnScan with a single successful entry, then releases a pending ScanWait; it runs
+        /// on the imager's callback thread.
+        /// </summary>
+        private void _scanner_ImagerDataEvent(object sender, ImagerDataArgs e)
+        {
+            List<ScanData> dataResult = new List<ScanData>();
+
+            ScanData data = new ScanData(e.ScanData, Results.SUCCESS, TypeConvert(e.ScanType));
+
+            dataResult.Add(data);
+
+            // Stored before the event is raised so ScanWait sees the data as soon as the handle is
+            // set.
+            currentData = data;
+
+            ScanDataCollection scanCollection = new ScanDataCollection(dataResult.ToArray());
+
+            ScanEvent(new ScanEventArgs(scanCollection));
+
+            if (isWaitingEvents)
+            {
+                waitHandle.Set();
+
+                isWaitingEvents = false;
+            }
+        }
+
+        /// <summary>
+        /// Reads the current symbology settings first so only the enable flags change; returns
+        /// false when there is no imager, otherwise the result of SetSymbology.
+        /// </summary>
+        private bool DisableAll()
+        {
+            if (_scanner == null)
+            {
+                return false;
+            }
+
+            DECODER decoder = new DECODER() ;
+
+            _scanner.GetSymbology(ref decoder);
+
+            decoder.bAZTEC = false;
+            decoder.bCODABAR = false;
+            decoder.bCODE11 = false;
+            decoder.bCODE128 = false;
+            decoder.bCODE39 = false;
+            decoder.bCODE49 = false;
+            decoder.bCODE93 = false;
+            decoder.bCOMPOSITE = false;
+            decoder.bDATAMATRIX = false;
+            decoder.bEAN8 = false;
+            decoder.bEAN13 = false;
+            decoder.bINT25 = false;
+            decoder.bMAXICODE = false;
+            decoder.bMICROPDF = false;
+            decoder.bOCR = false;
+            decoder.bPDF417 = false;
+            decoder.bPOSTNET = false;
+            decoder.bQR = false;
+            decoder.bRSS = false;
+            decoder.bUPCA = false;
+            decoder.bUPCE = false;
+            decoder.bISBT = false;
+            decoder.bBPO = false;
+            decoder.bCANPOST = false;
+            decoder.bAUSPOST = false;
+            decoder.bIATA25 = false;
+            decoder.bCODABLOCK = false;
+            decoder.bJAPOST = false;
+            decoder.bPLANET = false;
+            decoder.bDUTCHPOST = false;
+            decoder.bMSI = false;
+            decoder.bTLCODE39 = false;
+            decoder.bSTRT25 = false;
+            decoder.bMATRIX25 = false;
+            decoder.bPLESSEY = false;
+            decoder.bCHINAPOST = false;
+            decoder.bKOREAPOST = false;
+            decoder.bTELEPEN = false;
+            decoder.bCODE16K = false;
+            decoder.bPOSICODE = false;
+            decoder.bCOUPONCODE = false;
+            decoder.bUSPS4CB = false;
+            decoder.bIDTAG = false;
+            decoder.bLABEL = false;
+            decoder.bGS1_128 = false;
+            decoder.bHANXIN = false;
+            decoder.bGRIDMATRIX = false;
+
+            bool result=_scanner.SetSymbology(ref decoder);
+
+            return result;
+        }
+
+        /// <summary>
+        /// Matching ignores case; any name containing "qr" maps to QR, and all other names map to
+        /// UNKNOWN.
+        /// </summary>
+        protected SCANTYPES TypeConvert(string decoderTypes)
+        {
+            decoderTypes = decoderTypes.ToLower();
+
+            switch (decoderTypes)
+            {
+                case "datamatrix":
+                    return SCANTYPES.DataMatrix;
+                case "ean13":
+                case "ean-13":
+                    return SCANTYPES.EAN13;
+                case "ean-8":
+                case "ean8":
+                    return SCANTYPES.EAN8;
+                case "pdf417":
+                    return SCANTYPES.PDF417;
+                case "pdf-417":
+                    return SCANTYPES.PDF417;
+                default:
+                    if (decoderTypes.Contains("qr"))
+                    {
+                        return SCANTYPES.QR;
+                    }
+                    break;
+            }
+
+            return SCANTYPES.UNKNOWN;
+        }
+
+        /// <summary>
+        /// Turns one symbology on while keeping the others; the imager is opened for the change if
+        /// needed and closed again afterwards, so the open state is left as it was.
+        /// </summary>
+        public void EnableDecoder(AllaRia.ScanLib.SCANTYPES type)
+        {
+            if (_scanner == null)
+            {
+                return;
+            }
+
+            bool IsEnabled = _isOpened;
+            if (!_isOpened)
+            {
+                Open();    // enable module;
+            }
+
+            DECODER decoder = new DECODER();
+
+            _scanner.GetSymbology(ref decoder);
+
+            // Types other than the five listed leave the settings unchanged, but SetSymbology is
+            // still called.
+            switch (type)
+            {
+                case AllaRia.ScanLib.SCANTYPES.EAN8:
+                    decoder.bEAN8 = true;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.EAN13:
+                    decoder.bEAN13 = true;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                    decoder.bDATAMATRIX = true;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.PDF417:
+                    decoder.bPDF417 = true;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.QR:
+                    decoder.bQR = true;
+                    break;
+            }
+
+            _scanner.SetSymbology(ref decoder);
+
+            if (!IsEnabled)
+            {
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Unlike EnableDecoder this does not open the imager first, so the change is made in
+        /// whatever open state it is in.
+        /// </summary>
+        public void DisableDecoder(AllaRia.ScanLib.SCANTYPES type)
+        {
+            if (_scanner == null)
+            {
+                return;
+            }
+
+            DECODER decoder = new DECODER();
+
+            _scanner.GetSymbology(ref decoder);
+
+            switch (type)
+            {
+                case AllaRia.ScanLib.SCANTYPES.EAN8:
+                    decoder.bEAN8 = false;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.EAN13:
+                    decoder.bEAN13 = false;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                    decoder.bDATAMATRIX = false;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.PDF417:
+                    decoder.bPDF417 = false;
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.QR:
+                    decoder.bQR = false;
+                    break;
+            }
+
+            _scanner.SetSymbology(ref decoder);
+        }
+
+        public void DisableAllDecoders()
+        {
+            DisableAll();
+        }
+
+
+        /// <summary>
+        /// Only DataMatrix, PDF417 and QR have length limits here; other types are ignored. Values
+        /// above int.MaxValue wrap to negative in the cast.
+        /// </summary>
+        public void SetMinLength(AllaRia.ScanLib.SCANTYPES type, uint length)
+        {
+            if (_scanner == null)
+            {
+                return;
+            }
+
+            switch (type)
+            {
+                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                    DATAMATRIX_PARAMS dataMatrix = new DATAMATRIX_PARAMS();
+                    _scanner.GetDATAMATRIX(ref dataMatrix);
+                    dataMatrix.nMinLen = (int)length;
+                    _scanner.SetDATAMATRIX(ref dataMatrix);
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.PDF417:
+                    PDF417_PARAMS pdf417 = new PDF417_PARAMS();
+                    _scanner.GetPDF417(ref pdf417);
+                    pdf417.nMinLen = (int)length;
+                    _scanner.SetPDF417(ref pdf417);
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.QR:
+                    QR_PARAMS qr_x = new QR_PARAMS();
+                    _scanner.GetQR(ref qr_x);
+                    qr_x.nMinLen = (int)length;
+                    _scanner.SetQR(ref qr_x);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Same rules as SetMinLength, applied to the maximum length.
+        /// </summary>
+        public void SetMaxLength(AllaRia.ScanLib.SCANTYPES type, uint length)
+        {
+            if (_scanner == null)
+            {
+                return;
+            }
+
+            switch (type)
+            {
+                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                    DATAMATRIX_PARAMS dataMatrix = new DATAMATRIX_PARAMS();
+                    _scanner.GetDATAMATRIX(ref dataMatrix);
+                    dataMatrix.nMaxLen = (int)length;
+                    _scanner.SetDATAMATRIX(ref dataMatrix);
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.PDF417:
+                    PDF417_PARAMS pdf417 = new PDF417_PARAMS();
+                    _scanner.GetPDF417(ref pdf417);
+                    pdf417.nMaxLen = (int)length;
+                    _scanner.SetPDF417(ref pdf417);
+                    break;
+                case AllaRia.ScanLib.SCANTYPES.QR:
+                    QR_PARAMS qr_x = new QR_PARAMS();
+                    _scanner.GetQR(ref qr_x);
+                    qr_x.nMaxLen = (int)length;
+                    _scanner.SetQR(ref qr_x);
+                    break;
+            }
+        }
+            private void Open()
+            {
+            if (_scanner == null)
+            {
+                return;
+            }
+
+            // A second Open is skipped, so hr_Enabled stays as last set until Close.
+            if(_isOpened)
+            {
+                return;
+            }
+            
+            // hr_Enabled becomes true even if Open fails; IsEnabled still reports false because it
+            // also checks _isOpened.
+            _isOpened = _scanner.Open();
+                hr_Enabled = true;
+            }
+
+        public void Enable()
+        {
+            hr_Enabled = true;
+        }
+
+        private void Close()
+            {
+                Logger.LogMessage("Close.started");
+
+            if (_scanner == null)
+                {
+                Logger.LogMessage("_scanner = null");
+                return;
+            }
+
+            if (_isOpened)
+            {
+                // _isOpened stays true if the imager refuses to close.
+                _isOpened = !_scanner.Close();
+            }
+
+                hr_Enabled = false;
+
+                Logger.LogMessage("Close.finished");
+        }
+
+        /// <summary>
+        /// Cancels any read and marks the scanner disabled but leaves the imager open.
+        /// </summary>
+        public void Disable()
+            {
+                Logger.LogMessage("Disable.started");
+
+            if (_scanner == null)
+                {
+                Logger.LogMessage("_scanner = null");
+                return;
+            }
+
+            _scanner.ReadCancel();
+
+                hr_Enabled = false;
+
+                Logger.LogMessage("Disable.finished");
+            }
+            
+        public void Scan()
+        {
+            Logger.LogMessage("Scan.started");
+
+            if (_scanner == null)
+            {
+                Logger.LogMessage("_scanner = null");
+                return;
+            }
+
+            _scanner.RegHotKey(1, m_nHotKeyWM, true);
+
+            // Clearing this means the disabled-scanner event below never signals a waiting
+            // ScanWait, which then runs to its timeout.
+            isWaitingEvents = false;
+
+            // When not enabled, subscribers get a single "Scanner Disabled" entry with
+            // SDK_REGISTER_EVENT_ERROR instead of a read.
+            if (!IsEnabled)
+            {
+                Logger.LogMessage("Scan.not enabled.return");
+
+                List<ScanData> dataResult = new List<ScanData>();
+
+                ScanData data = new ScanData("Scanner Disabled", Results.SDK_REGISTER_EVENT_ERROR, SCANTYPES.UNKNOWN);
+
+                dataResult.Add(data);
+
+                ScanDataCollection scanCollection = new ScanDataCollection(dataResult.ToArray());
+
+                ScanEvent(new ScanEventArgs(scanCollection));
+
+                return;
+            }
+            _scanner.Read();
+            Logger.LogMessage("Scan.finished");
+        }
+
+        /// <summary>
+        /// Wait for event.
+        /// </summary>
+        [MTAThread]
+        public AllaRia.ScanLib.ScanData ScanWait(int timeout)
+            {
+            // Set before the read starts so a result arriving during Scan signals waitHandle; the
+            // data handler clears it again after the first signal.
+            isWaitingEvents = true;
+
+            // The timeout argument is always replaced here, so callers get a 10000 ms wait
+            // whatever they pass; the decoder is given 10000/1000 = 10 seconds.
+            timeout = 10000;
+
+            // Cleared so a result left over from an earlier scan is not returned; null after the
+            // wait means nothing arrived in time.
+            currentData = null;
+
+                DECODER_PARAMS dec_params = new DECODER_PARAMS();
+
+                // Read the options
+                if (_scanner.GetOption(ref dec_params)) 
+                {
+                // Set various decoder options
+
+                dec_params.bContinueMode = false;  // Back to trigger state after 1 decode
+
+                dec_params.nTimeOut = timeout/1000;    // Decoder timeout in seconds
+
+                    // Write the new options
+                _scanner.SetOption(ref dec_params);
+
+                }
+
+                // Scan runs on its own thread and is joined at once, so this call still blocks
+                // until Read returns before the wait begins.
+                Thread scanThread = new Thread(Scan);
+
+                scanThread.Start();
+
+                scanThread.Join();
+
+                // waitHandle is never reset in the code shown, so once set by an earlier result
+                // this wait can return immediately.
+                waitHandle.WaitOne(timeout, false);
+
+            // A timeout or a disabled scanner yields an empty string with E_COMM_ERROR;
+            // TypeConvert("") gives UNKNOWN.
+            if(currentData == null)
+            {
+                currentData = new ScanData("", Results.E_COMM_ERROR, TypeConvert(""));
+            }
+            
+            return currentData;
+        }
+
+        public void Stop()
+        {
+            Logger.LogMessage("Stop.started");
+
+            if (_scanner == null)
+            {
+                Logger.LogMessage("_scanner = null");
+                return;
+        }
+
+            _scanner.ReadCancel();
+
+            _scanner.UnRegHotKey(1);
+
+            Logger.LogMessage("Stop.finished");
+        }
+
+        public void Clear()
+        {
+            Logger.LogMessage("Clear.started");
+            
+            if (_scanner == null)
+            {
+                Logger.LogMessage("_scanner = null. return");
+                return;
+            }
+
+           _scanner.ReadCancel();
+
+           DisableAll();
+                    
+            Logger.LogMessage("Clear.finished");
+        }
+
+        public barScanStatus Status  
+        {
+            get {
+                    return new barScanStatus();
+            }
+        }
+
+        /// <summary>
+        /// True only with an imager that is open and marked enabled.
+        /// </summary>
+        public bool IsEnabled 
+        {
+            get
+            {
+                if (_scanner == null)
+                {
+                    return false;
+                }
+
+                if (!_isOpened)
+                {
+                    return false;
+                }
+                
+                return hr_Enabled;
+            }
+         }
+
+        public bool IsScanPending
+        {
+            get
+            {
+                return false;
+            }
+        }
+        
+        public event EventHandler<ScanEventArgs> OnScan;
+        
+        private void ScanEvent(ScanEventArgs e)
+            {
+            EventHandler<ScanEventArgs> handler = OnScan;
+
+            if (handler != null)
+            {
+                    handler(this, e);
+            }
+            }
+
+        protected volatile ScanData currentData;
+
+        /// <summary>
+        /// Cancels reads and clears symbologies, then tries to close the imager up to three times
+        /// with 300 ms pauses, stopping at the first success.
+        /// </summary>
+        public void Dispose()
+        {
+            Logger.LogMessage("Dispose.Started");
+            if (_scanner == null)
+            {
+                Logger.LogMessage("_scanner = null");
+                return;
+            }
+
+            Clear();
+            
+            _scanner.UnRegHotKey(1);
+            bool HR = false;
+            for (int i = 0; i < 3; i++)
+            {
+                HR = _scanner.Close();
+                Thread.Sleep(300);
+                if (HR)
+                {
+                    Logger.LogMessage("Dispose.true");
+                    break;
+                }
+            }
+
+            // A new delegate for the same instance method matches the one added in the
+            // constructor, so the handler is removed.
+            _scanner.ImagerDataEvent -= new ImagerDataDelegate(_scanner_ImagerDataEvent);
+            // After this every public method returns early because of the null checks, and the
+            // next constructor will not dispose this instance again.
+            _scanner = null;
+
+            Logger.LogMessage("Dispose.finished");
+        }
+    }
+}
