@@ -182,5 +182,5 @@ System.ServiceModel.Security.ChannelProtectionRequirements protectionRequirement
         }
         base.Parameters.Add(protectionRequirements);
     }
-    public static System.ServiceModel.EndpointAddress EndpointAddress = new System.ServiceModel.EndpointAddress("http://203.0.113.10:7076/up");
+    public static System.ServiceModel.EndpointAddress EndpointAddress = new System.ServiceModel.EndpointAddress(AllaRia2.Program.serviceUrl + "/up");
 }

@@ -17,8 +17,8 @@ namespace AllaRia2
         internal static iTerminalInfo Info = new iTerminalInfo();
         internal static bool Exit = false;
         internal static bool offline = false;
-        internal const string serviceUrl = "http://203.0.113.10:7076";
-        internal const string inetCheckAddr = serviceUrl + "/speedtest";
+        internal static readonly string serviceUrl = Environment.GetEnvironmentVariable("ALLARIA_SERVICE_URL") ?? "http://203.0.113.10:7076";
+        internal static readonly string inetCheckAddr = serviceUrl + "/speedtest";
         internal static String vector = StartProc.getVector();
         internal static bool NeedReboot = false;
         internal static DeviceInfo ti=null;

@@ -27,7 +27,7 @@ using System.Windows;
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     public class iOrgLicClient : Microsoft.Tools.ServiceModel.CFClientBase<iOrgLic>, iOrgLic
     {
-        public static System.ServiceModel.EndpointAddress EndpointAddress = new System.ServiceModel.EndpointAddress("http://203.0.113.10:7076/org");
+        public static System.ServiceModel.EndpointAddress EndpointAddress = new System.ServiceModel.EndpointAddress(AllaRia2.Program.serviceUrl + "/org");
 
         public iOrgLicClient() :
                 this(CreateDefaultBinding(), EndpointAddress)

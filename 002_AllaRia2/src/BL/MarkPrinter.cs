@@ -5,7 +5,7 @@ using System.ServiceModel;
 using System.Collections;
 using System.Data;
 using System.Windows;
-using AllaRia2.Secure;
+using static AllaRia2.Secure;
 using System.Collections.Generic;
 using System.ServiceModel.Channels;
 using System.Security.Cryptography;
@@ -457,7 +457,7 @@ namespace AllaRia2.BL
         public string Error { get; set; }
         public MarkInfo Mark;
 
-        private string serviceUrl = "http://203.0.113.10:7076/mark/";
+        private string serviceUrl = Program.serviceUrl + "/mark/";
         internal System.Threading.AutoResetEvent waitHandler;
 
         public MarkRequest()
@@ -468,7 +468,7 @@ namespace AllaRia2.BL
         {
             waitHandler = new System.Threading.AutoResetEvent(false);
             CheckId = (int)req["id"];
-            Status = (AllaRia2.BL.DBWork.checkStatus)req["status"];
+            Status = (DBWork.checkStatus)req["status"];
             // A stored result is JSON only for non-error rows; for Ошибка the result column holds
             // the error text, so it goes to Error instead of being parsed.
             if (req["result"].ToString() != string.Empty && Status != DBWork.checkStatus.Ошибка)
@@ -495,7 +495,7 @@ namespace AllaRia2.BL
         public int ResultCount { get; set; }
         public DateTime CheckDate { get; set; }
         public DateTime ResultDate { get; set; }
-        public AllaRia2.BL.DBWork.checkStatus Status{get;set;}
+        public DBWork.checkStatus Status{get;set;}
 
         public MarkRequest(string PDF417)
         {
@@ -521,7 +521,7 @@ namespace AllaRia2.BL
             // The check row is created once, before the network call, so it is stored even offline
             // or when the request fails.
             if (CheckId < 1)
-                CheckId = Program.db.addCheck(_pdf, DM, Program.offline ? DBWork.checkStatus.Оффлайн : DBWork.checkStatus.Неполучен);
+                CheckId = Program.db.addCheck(_pdf, DM, Program.offline ? DBWork.checkStatus.Автоном : DBWork.checkStatus.Неполучен);
             if (!Program.offline)
             {
                 CheckDate = DateTime.Now;
@@ -538,9 +538,9 @@ namespace AllaRia2.BL
                     {
                         ResultDate = DateTime.Now;
                         Mark = new MarkInfo(result.MarkData.MarkInfoResult);
-                        // Status becomes Да or Нет only after Mark is filled, because dmValid
+                        // Status becomes Получен or ОшибкаПроверки only after Mark is filled, because dmValid
                         // reads Mark.gzcode, Серия and Номер.
-                        Status = dmValid() ? DBWork.checkStatus.Да : DBWork.checkStatus.Нет;
+                        Status = dmValid() ? DBWork.checkStatus.Получен : DBWork.checkStatus.ОшибкаПроверки;
                         ResultCount = result.ResultCount;
                         // The first check id for a series, number and gz code links repeat scans
                         // of the same stamp. When none exists, this check is stored as the first
@@ -568,7 +568,7 @@ namespace AllaRia2.BL
                     // Any failure in transport, decoding or parsing leaves the check as Неполучен
                     // with an empty result, so a later call can retry it; Status on this object is
                     // left unchanged.
-                    Program.db.addResult(CheckId, "", 0, AllaRia2.BL.DBWork.checkStatus.Неполучен, -1);
+                    Program.db.addResult(CheckId, "", 0, DBWork.checkStatus.Неполучен, -1);
                 }
             }
             // Set is reached after both offline and online paths, including handled failures,
@@ -582,7 +582,7 @@ namespace AllaRia2.BL
 
             // A DM check passes only when the gz code prefix, the series at positions 4-6 and the
             // number all agree with the service data. A null or empty DM counts as valid, so
-            // PDF-only checks get status Да.
+            // PDF-only checks get status Получен.
             bool validgz = DM.StartsWith(Mark.gzcode.ToString());
             bool validser = Mark.Серия == DM.Substring(4, 3);
             // The number part is 9 digits when DM starts with "1", otherwise 8, matching the

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using AllaRia2.BL;
-using AllaRia2.BL.IneSoft;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms; 

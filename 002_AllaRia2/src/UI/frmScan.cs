@@ -274,7 +274,7 @@ namespace AllaRia2.UI {
 			switch(e.ScanDataCollection.First().Result) {
 				case AllaRia.ScanLib.Results.E_WIAUSBMGR_NO_READ:
 					break;
-				case AllaRia.ScanLib.Results.E_WIA_OK: {
+				case AllaRia.ScanLib.Results.SUCCESS: {
 						ScanData resultData = e.ScanDataCollection.First();
 						if(resultData.Type == SCANTYPES.PDF417) {
 							string msg = MarkHelper.CheckPdfFormat(resultData.Text);
