@@ -143,17 +143,16 @@ static class Server
                     return new StartCheckResponse(new DeviceInfo { ErrorMessage = "NotFound" });
                 return new StartCheckResponse(KeyOk(r.IMEI, r.Key) ? Info(r.IMEI) : new DeviceInfo { ErrorMessage = "Access Denied" });
             }
+            // The program asks for versions and libraries before the terminal is registered: no key check.
             case "GetVersionInfo":
             {
                 var r = Read<GetVersionInfoRequest>(el);
-                Check(r.IMEI, r.Key);
                 var p = Json("product.json");
                 return new GetVersionInfoResponse(new ProductInfo { Version = (string)p["Version"], FileName = (string)p["FileName"] });
             }
             case "GetVersion":
             {
                 var r = Read<GetVersionRequest>(el);
-                Check(r.IMEI, r.Key);
                 string file = Path.Combine(DataDir, "files", Path.GetFileName(r.FileName ?? ""));
                 if (!File.Exists(file)) throw new Fault("Файл " + r.FileName + " не найден");
                 return new GetVersionResponse(File.ReadAllBytes(file));
@@ -161,7 +160,6 @@ static class Server
             case "GetLibURL":
             {
                 var r = Read<GetLibURLRequest>(el);
-                Check(r.IMEI, r.Key);
                 if (Lib(r.Version) == null) throw new Fault("Библиотека " + r.Version + " не найдена");
                 return new GetLibURLResponse(url.GetLeftPart(UriPartial.Authority) + basePath + "/lib/" + Uri.EscapeDataString(r.Version));
             }
