@@ -16,6 +16,9 @@ namespace AllaRia.ScanLib
         EXCEPTION = unchecked((Int32)0xa000002b),
         BUFFERTOOSMALL = unchecked((Int32)0xa0000021),
         INVALIDPARAM = unchecked((Int32)0xa000001a),
+        E_WIAUSBMGR_NO_READ = unchecked((Int32)0xa0000060),
+        SDK_REGISTER_EVENT_ERROR = unchecked((Int32)0xa0000061),
+        E_COMM_ERROR = unchecked((Int32)0xa0000062),
         /// <summary>
         /// 0xffffffff is -1 as Int32.
         /// </summary>

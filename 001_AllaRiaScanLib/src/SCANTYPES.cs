@@ -14,6 +14,8 @@ namespace AllaRia.ScanLib
         DATAMATRIX = 2,
         PDF417 = 3,
         QRCODE = 4,
+        CODE128 = 5,
+        TEST = 6,
         UNKNOWN = 255,
     }
 }

@@ -220,7 +220,7 @@ namespace M3BlackScanner
             switch (decoderTypes)
             {
                 case "datamatrix":
-                    return SCANTYPES.DataMatrix;
+                    return SCANTYPES.DATAMATRIX;
                 case "ean13":
                 case "ean-13":
                     return SCANTYPES.EAN13;
@@ -234,7 +234,7 @@ namespace M3BlackScanner
                 default:
                     if (decoderTypes.Contains("qr"))
                     {
-                        return SCANTYPES.QR;
+                        return SCANTYPES.QRCODE;
                     }
                     break;
             }
@@ -273,13 +273,13 @@ namespace M3BlackScanner
                 case AllaRia.ScanLib.SCANTYPES.EAN13:
                     decoder.bEAN13 = true;
                     break;
-                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                case AllaRia.ScanLib.SCANTYPES.DATAMATRIX:
                     decoder.bDATAMATRIX = true;
                     break;
                 case AllaRia.ScanLib.SCANTYPES.PDF417:
                     decoder.bPDF417 = true;
                     break;
-                case AllaRia.ScanLib.SCANTYPES.QR:
+                case AllaRia.ScanLib.SCANTYPES.QRCODE:
                     decoder.bQR = true;
                     break;
             }
@@ -315,13 +315,13 @@ namespace M3BlackScanner
                 case AllaRia.ScanLib.SCANTYPES.EAN13:
                     decoder.bEAN13 = false;
                     break;
-                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                case AllaRia.ScanLib.SCANTYPES.DATAMATRIX:
                     decoder.bDATAMATRIX = false;
                     break;
                 case AllaRia.ScanLib.SCANTYPES.PDF417:
                     decoder.bPDF417 = false;
                     break;
-                case AllaRia.ScanLib.SCANTYPES.QR:
+                case AllaRia.ScanLib.SCANTYPES.QRCODE:
                     decoder.bQR = false;
                     break;
             }
@@ -348,7 +348,7 @@ namespace M3BlackScanner
 
             switch (type)
             {
-                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                case AllaRia.ScanLib.SCANTYPES.DATAMATRIX:
                     DATAMATRIX_PARAMS dataMatrix = new DATAMATRIX_PARAMS();
                     _scanner.GetDATAMATRIX(ref dataMatrix);
                     dataMatrix.nMinLen = (int)length;
@@ -360,7 +360,7 @@ namespace M3BlackScanner
                     pdf417.nMinLen = (int)length;
                     _scanner.SetPDF417(ref pdf417);
                     break;
-                case AllaRia.ScanLib.SCANTYPES.QR:
+                case AllaRia.ScanLib.SCANTYPES.QRCODE:
                     QR_PARAMS qr_x = new QR_PARAMS();
                     _scanner.GetQR(ref qr_x);
                     qr_x.nMinLen = (int)length;
@@ -381,7 +381,7 @@ namespace M3BlackScanner
 
             switch (type)
             {
-                case AllaRia.ScanLib.SCANTYPES.DataMatrix:
+                case AllaRia.ScanLib.SCANTYPES.DATAMATRIX:
                     DATAMATRIX_PARAMS dataMatrix = new DATAMATRIX_PARAMS();
                     _scanner.GetDATAMATRIX(ref dataMatrix);
                     dataMatrix.nMaxLen = (int)length;
@@ -393,7 +393,7 @@ namespace M3BlackScanner
                     pdf417.nMaxLen = (int)length;
                     _scanner.SetPDF417(ref pdf417);
                     break;
-                case AllaRia.ScanLib.SCANTYPES.QR:
+                case AllaRia.ScanLib.SCANTYPES.QRCODE:
                     QR_PARAMS qr_x = new QR_PARAMS();
                     _scanner.GetQR(ref qr_x);
                     qr_x.nMaxLen = (int)length;
