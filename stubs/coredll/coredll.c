@@ -91,7 +91,7 @@ int32_t lineGetGeneralInfo(void *hLine, uint8_t *info)
 {
     DWORD *d = (DWORD *)info;
     const char *s[5] = { "M3", env("TERMINAL_OEM", "M3 Black"), "1.0",
-                         env("TERMINAL_IMEI", "356938035643809"), env("TERMINAL_SERIAL", "M3B0001234") };
+                         env("TERMINAL_IMEI", "352000000000017"), env("TERMINAL_SERIAL", "M3B0001234") };
     DWORD fixed = 13 * sizeof(DWORD), need = fixed, i;
     WCHAR tmp[256];
     if (d[0] < fixed) return LINEERR_STRUCTURETOOSMALL;
