@@ -17,7 +17,7 @@ namespace AllaRia.Tests
     /// </summary>
     public sealed class ProgramFixture : IDisposable
     {
-        public const string ServiceUrl = "http://127.0.0.1:7176";
+        public static readonly string ServiceUrl = "http://127.0.0.1:" + FreePort();
         public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         public readonly string ServerDir = Path.Combine(Path.GetTempPath(), "allaria-server-" + Guid.NewGuid().ToString("N"));
         public readonly string ImagerInput = Path.GetTempFileName();
@@ -57,6 +57,15 @@ namespace AllaRia.Tests
                 }
             }
             throw new Exception("the service stand-in did not start");
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public void StopServer()
