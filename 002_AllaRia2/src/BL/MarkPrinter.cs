@@ -522,9 +522,9 @@ namespace AllaRia2.BL
             // or when the request fails.
             if (CheckId < 1)
                 CheckId = Program.db.addCheck(_pdf, DM, Program.offline ? DBWork.checkStatus.Автоном : DBWork.checkStatus.Неполучен);
+            CheckDate = DateTime.Now;
             if (!Program.offline)
             {
-                CheckDate = DateTime.Now;
                 ident id = new ident(Program.Info.GetIMEI(), Program.Info.GetSerialNumber());
                 string reqPost = "{\"IMEI\":\"" + id.EMEI + "\",\"Key\":\"" + id.Encode(Program.vector) + "\"}";
                 MyHttpRequest request = MyHttpRequest.CreatePost(serviceUrl + _pdf + "/" + (string.IsNullOrEmpty(DM) ? string.Empty : DM), (new System.Text.UTF8Encoding(true, true)).GetBytes(reqPost));
