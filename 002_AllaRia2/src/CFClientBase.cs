@@ -46,12 +46,15 @@ namespace Microsoft.Tools.ServiceModel
             {
                 IRequestChannel channel = factory.CreateChannel(remoteAddress);
                 channel.Open();
-                Message reply = channel.Request(Message.CreateMessage(binding.MessageVersion, info.Action, bodyReader));
-                if (reply.IsFault)
-                    throw new FaultException(MessageFault.CreateFault(reply, 0x10000), reply.Headers.Action);
-                using (XmlDictionaryReader reader = reply.GetReaderAtBodyContents())
+                using (Message reply = channel.Request(Message.CreateMessage(binding.MessageVersion, info.Action, bodyReader)))
                 {
-                    return (TRESPONSE)new XmlSerializer(typeof(TRESPONSE)).Deserialize(reader);
+                    channel.Close();
+                    if (reply.IsFault)
+                        throw new FaultException(MessageFault.CreateFault(reply, 0x10000), reply.Headers.Action);
+                    using (XmlDictionaryReader reader = reply.GetReaderAtBodyContents())
+                    {
+                        return (TRESPONSE)new XmlSerializer(typeof(TRESPONSE)).Deserialize(reader);
+                    }
                 }
             }
             finally
