@@ -162,20 +162,23 @@ namespace AllaRia2.Infrastructure
         public static DeviceInfo GetRegInfo()
         {
             Program.Info.RegKey = RegKey;
+            // getVector и GetOrgName/GetInn/GetKpp открывают и закрывают тот же ключ; под Mono закрытие
+            // делает недействительным и открытый ранее, поэтому они читаются до открытия key.
+            DeviceInfo info = new DeviceInfo
+            {
+                AuthKey = getVector(),
+                ErrorMessage = string.Empty,
+                OrgName = Program.Info.GetOrgName(),
+                OrgINN = Program.Info.GetInn(),
+                OrgKPP = Program.Info.GetKpp()
+            };
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegKey))
             {
-                return new DeviceInfo
-                {
-                    AuthKey = getVector(),
-                    ErrorMessage = string.Empty,
-                    OrgName = Program.Info.GetOrgName(),
-                    OrgINN = Program.Info.GetInn(),
-                    OrgKPP = Program.Info.GetKpp(),
-                    Fio = key.GetValue("fio", string.Empty).ToString(),
-                    SerialNumber = key.GetValue("serial", string.Empty).ToString(),
-                    ov = Convert.ToInt32(key.GetValue("ov", 0)) != 0
-                };
+                info.Fio = key.GetValue("fio", string.Empty).ToString();
+                info.SerialNumber = key.GetValue("serial", string.Empty).ToString();
+                info.ov = Convert.ToInt32(key.GetValue("ov", 0)) != 0;
             }
+            return info;
         }
 
         public static void ActivateDB(Loading splash)
