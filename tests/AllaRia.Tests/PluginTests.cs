@@ -13,6 +13,7 @@ namespace AllaRia.Tests
         const string Pdf417 = "22N00001BKG7XW5JSHRT7LHV0101021003500000011023NP7ZJTVL28DW3GWVHZDFD5";
         static readonly string Lib = Path.Combine(Utils.GetCurrentDirectory(), "Scanner.dll");
         readonly string input = Path.GetTempFileName();
+        readonly string programInput = Environment.GetEnvironmentVariable("IMAGER_INPUT");
         readonly iBarScan scanner;
 
         public ScannerTests()
@@ -30,6 +31,7 @@ namespace AllaRia.Tests
         {
             scanner.Dispose();
             File.Delete(input);
+            Environment.SetEnvironmentVariable("IMAGER_INPUT", programInput);
         }
 
         Task<ScanData> NextScan()
@@ -84,13 +86,21 @@ namespace AllaRia.Tests
             Environment.SetEnvironmentVariable("TERMINAL_IMEI", "490154203237518");
             Environment.SetEnvironmentVariable("TERMINAL_SERIAL", "M3B7654321");
             Environment.SetEnvironmentVariable("TERMINAL_OEM", null);
-            var info = (iTerminalInfo)Utils.LoadClassFromLib(Path.Combine(Utils.GetCurrentDirectory(), "Scanner.dll"), "TerminalInfo");
-            var tapi = new iTerminalInfo();
-            Assert.Equal(("490154203237518", "M3 Black", "M3B7654321", false), (info.GetIMEI(), info.GetModel(), info.GetSerialNumber(), info.isEmulator));
-            Assert.Equal(("490154203237518", "M3B7654321"), (tapi.GetIMEI(), tapi.GetSerialNumber()));
+            try
+            {
+                var info = (iTerminalInfo)Utils.LoadClassFromLib(Path.Combine(Utils.GetCurrentDirectory(), "Scanner.dll"), "TerminalInfo");
+                var tapi = new iTerminalInfo();
+                Assert.Equal(("490154203237518", "M3 Black", "M3B7654321", false), (info.GetIMEI(), info.GetModel(), info.GetSerialNumber(), info.isEmulator));
+                Assert.Equal(("490154203237518", "M3B7654321"), (tapi.GetIMEI(), tapi.GetSerialNumber()));
 
-            Environment.SetEnvironmentVariable("TERMINAL_OEM", "Microsoft DeviceEmulator");
-            Assert.Equal(("Microsoft DeviceEmulator", true, "123456789"), (tapi.GetModel(), tapi.isEmulator, tapi.GetSerialNumber()));
+                Environment.SetEnvironmentVariable("TERMINAL_OEM", "Microsoft DeviceEmulator");
+                Assert.Equal(("Microsoft DeviceEmulator", true, "123456789"), (tapi.GetModel(), tapi.isEmulator, tapi.GetSerialNumber()));
+            }
+            finally
+            {
+                foreach (string name in new[] { "TERMINAL_IMEI", "TERMINAL_SERIAL", "TERMINAL_OEM" })
+                    Environment.SetEnvironmentVariable(name, null); // the program's tests use the defaults
+            }
         }
     }
 }

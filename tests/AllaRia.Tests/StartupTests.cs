@@ -19,8 +19,6 @@ namespace AllaRia.Tests
         /// <summary>The terminal as the OS stand-in gives it by default: the service's listed IMEI 352000000000017.</summary>
         internal static void Load()
         {
-            foreach (string name in new[] { "TERMINAL_IMEI", "TERMINAL_SERIAL", "TERMINAL_OEM" })
-                Environment.SetEnvironmentVariable(name, null); // TerminalInfoTests leave theirs set
             Program.Info = LibUtils.GetTerminalInfo();
         }
 
