@@ -3,6 +3,7 @@ using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
+using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -42,6 +43,10 @@ namespace Microsoft.Tools.ServiceModel
 
             IChannelFactory<IRequestChannel> factory = binding.BuildChannelFactory<IRequestChannel>(Parameters);
             factory.Open();
+            // Mono's HTTP channel may go on with the request on the caller's synchronization context; a screen's
+            // thread waits here for the reply, so it would wait for itself until the time-out.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 IRequestChannel channel = factory.CreateChannel(remoteAddress);
@@ -56,6 +61,7 @@ namespace Microsoft.Tools.ServiceModel
             }
             finally
             {
+                SynchronizationContext.SetSynchronizationContext(context);
                 factory.Close();
             }
         }

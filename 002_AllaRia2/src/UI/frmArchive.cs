@@ -106,7 +106,7 @@ namespace AllaRia2.UI
 
         private void menuItem2_Click(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.None;
+            DialogResult = DialogResult.Cancel;
         }
 
         private void listView1_SelectedIndexChanged(object sender, EventArgs e)
