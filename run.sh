@@ -18,4 +18,10 @@ if ! curl -sf "$ALLARIA_SERVICE_URL/speedtest" >/dev/null; then
 fi
 echo "Scanner input: $IMAGER_INPUT (lines <symbology><TAB><text>)"
 cd 002_AllaRia2/bin/Debug/net48
-if [ -z "$DISPLAY" ]; then xvfb-run -a mono AllaRia2.exe; else mono AllaRia2.exe; fi
+# Without a window manager Mono never activates a window (the archive fills its list on activation): under
+# xvfb-run, openbox is started when it is installed.
+if [ -z "$DISPLAY" ]; then
+    xvfb-run -a sh -c 'if command -v openbox >/dev/null; then openbox & fi; exec mono AllaRia2.exe'
+else
+    mono AllaRia2.exe
+fi

@@ -122,24 +122,5 @@ namespace AllaRia.Tests
             timer.Dispose();
             SynchronizationContext.SetSynchronizationContext(context);
         }
-
-        /// <summary>
-        /// The registered terminal with its database, as Program.Main makes it: the OS stand-in's own terminal
-        /// (IMEI 352000000000017, ov on; other tests may have set its variables) scanning from imagerInput.
-        /// </summary>
-        public static void Terminal(string imagerInput)
-        {
-            foreach (string name in new[] { "TERMINAL_IMEI", "TERMINAL_SERIAL", "TERMINAL_OEM" })
-                Environment.SetEnvironmentVariable(name, null);
-            Environment.SetEnvironmentVariable("IMAGER_INPUT", imagerInput);
-            Program.offline = false;
-            Program.Info = LibUtils.GetTerminalInfo();
-            var device = StartProc.CheckAccess(null);
-            if (device.ErrorMessage == "NotFound")
-                device = StartProc.RegisterTerminal(null);
-            StartProc.GetTerminalInfo(null, device);
-            if (Program.db == null)
-                StartProc.ActivateDB(null);
-        }
     }
 }

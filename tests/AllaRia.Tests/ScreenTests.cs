@@ -27,7 +27,7 @@ namespace AllaRia.Tests
         public ScreenTests(ProgramFixture fx)
         {
             this.fx = fx;
-            Dialogs.Terminal(fx.ImagerInput);
+            Terminal.Ready();
         }
 
         void Feed(params string[] lines)

@@ -27,8 +27,10 @@ namespace AllaRia.Tests
             Program.offline = false;
             Load();
             Program.vector = StartProc.getVector();
-            if (!string.IsNullOrEmpty(StartProc.CheckAccess(null).ErrorMessage))
-                StartProc.RegisterTerminal(null);
+            var device = StartProc.CheckAccess(null);
+            if (!string.IsNullOrEmpty(device.ErrorMessage))
+                device = StartProc.RegisterTerminal(null);
+            StartProc.GetTerminalInfo(null, device);
             if (Program.db == null)
                 StartProc.ActivateDB(null);
         }
