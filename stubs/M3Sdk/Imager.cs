@@ -2,7 +2,6 @@
 // The barcode in front of the imager is the first line of the text file named by IMAGER_INPUT,
 // "<symbology>\t<text>" with the symbology as the driver names it (PDF417, DataMatrix, QR Code, EAN-13, EAN-8).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -51,7 +50,6 @@ namespace ImagerNet
         private DATAMATRIX_PARAMS dataMatrix = new DATAMATRIX_PARAMS { nMinLen = 1, nMaxLen = 3116 };
         private PDF417_PARAMS pdf417 = new PDF417_PARAMS { nMinLen = 1, nMaxLen = 2710 };
         private QR_PARAMS qr = new QR_PARAMS { nMinLen = 1, nMaxLen = 7089 };
-        private readonly Dictionary<int, int> hotKeys = new Dictionary<int, int>();
         private bool opened;
         private int readId;
 
@@ -60,8 +58,8 @@ namespace ImagerNet
 
         public bool Open() { lock (sync) return opened = true; }
         public bool Close() { lock (sync) { ReadCancel(); opened = false; return true; } }
-        public bool RegHotKey(int id, int key, bool enable) { lock (sync) hotKeys[id] = key; return true; }
-        public bool UnRegHotKey(int id) { lock (sync) hotKeys.Remove(id); return true; }
+        public bool RegHotKey(int id, int key, bool enable) { return true; }
+        public bool UnRegHotKey(int id) { return true; }
 
         public bool GetSymbology(ref DECODER d) { lock (sync) d = decoder; return true; }
         public bool SetSymbology(ref DECODER d) { lock (sync) decoder = d; return true; }
