@@ -761,7 +761,7 @@ namespace AllaRia2
         {
             // When no row matches, an empty detached row carrying the table's columns is returned
             // instead of null.
-            DataTable dt = GetDataTable("select * from nums where id = " + numId);
+            DataTable dt = GetDataTable("select * from nums where checkId = " + numId);
             if (dt.Rows.Count == 0)
                 return dt.NewRow();
             else 

@@ -202,6 +202,8 @@ namespace System.Data.SqlServerCe
                     for (int i = 0; i < row.Length; i++) row[i] = SqlCeCommand.Value(r.GetValue(i));
                     t.Rows.Add(row);
                 }
+                // Rows read from the database are unchanged, as SQL Server CE's adapter leaves them.
+                t.AcceptChanges();
                 return t.Rows.Count;
             }
         }

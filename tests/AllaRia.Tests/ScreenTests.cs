@@ -22,6 +22,7 @@ namespace AllaRia.Tests
     {
         const string Pdf = "22NK9P34Y6N3WD25RQ4F5ZR37E3P3E2Z8IQ9Y7JZB6CN6Z43DVYRKTTNJFBF5JXVLSI4", Dm = "101-100000012345";
         const string Unknown = "22NKWWCHSWYUWFXGZCS8Q7PSK4FR4DJ79N9G8TE6PVAEARWPLQCMK5N1LZTS1OLXIW47";
+        const string Old = "18NM9ZZ8106X8RCD1GDIWFKGYQ83MTXQW8Y9XW1SB09B9U7Z3KXXZU6Z3FCH26WSZ14S"; // code version 18, no DataMatrix
         readonly ProgramFixture fx;
 
         public ScreenTests(ProgramFixture fx)
@@ -75,6 +76,8 @@ namespace AllaRia.Tests
             int got = Received();
             var bad = new MarkRequest(Unknown);
             bad.GetMarkInfo();
+            var old = new MarkRequest(Old);
+            old.GetMarkInfo();
             int off = Program.db.addCheck(Pdf, Dm, DBWork.checkStatus.Автоном);
             ListView list = null;
             string shown = null;
@@ -103,6 +106,7 @@ namespace AllaRia.Tests
                 Assert.Equal(Color.LightGray, colour(off));
                 Assert.Equal(Color.Pink, colour(bad.CheckId));
                 Assert.Equal(list.BackColor, colour(got));
+                Assert.Equal("101-100000011111", list.Items.Cast<ListViewItem>().Single(i => (int)i.Tag == old.CheckId).SubItems[1].Text);
                 Assert.Equal("100-000012345", shown);
                 Assert.True(archive);
             }
@@ -224,6 +228,51 @@ namespace AllaRia.Tests
             Assert.Equal(1, Program.db.GetScalar("select count(*) from [protocol] where ReqId = @id", new[] { Program.db.pa("id", id) }));
         }
 
+        [Fact]
+        public void Protocol_without_DataMatrix_in_both_layouts_and_without_an_answer_on_a_silent_terminal()
+        {
+            var old = new MarkRequest(Old);
+            old.GetMarkInfo();
+            var unknown = new MarkRequest(Unknown);
+            unknown.GetMarkInfo();
+            Program.Org = null;
+            string site = null, control, silent;
+            FieldInfo silentMode = typeof(AllaRia2.Print.Print).GetField("silent", BindingFlags.NonPublic | BindingFlags.Static);
+            using (var d = new Dialogs())
+            {
+                d.Answer = text => text == "Печатать протокол как на сайте?" && site == null ? DialogResult.Yes : DialogResult.No;
+                site = Protocol(old.CheckId);
+                control = Protocol(old.CheckId);
+                silentMode.SetValue(null, true); // as on a terminal with ov off (352000000000025)
+                try
+                {
+                    silent = Protocol(unknown.CheckId);
+                }
+                finally
+                {
+                    silentMode.SetValue(null, false);
+                }
+                d.Check();
+                Assert.Equal(2, d.Texts.Count(t => t == "Печатать протокол как на сайте?"));
+            }
+            Assert.Contains("ПРОТОКОЛ ЗАПРОСА", site);
+            Assert.DoesNotContain("Серия марки", site);
+            Assert.Contains("ПРИЛОЖЕНИЕ К ПРОТОКОЛУ", control);
+            Assert.DoesNotContain("не соответствует", control);
+            Assert.Contains("ИНФОРМАЦИЯ О МАРКЕ НЕ НАЙДЕНА", silent);
+        }
+
+        /// <summary>Prints the check's protocol as frmMarkInfo does and returns the text of the PDF written.</summary>
+        static string Protocol(int id)
+        {
+            string pdf = Path.Combine(StartProc.GetStoragePath(), "Reports", "rep_7816543212_017_" + id + ".pdf");
+            File.Delete(pdf);
+            AllaRia2.Print.Print.PrintReq(id, IntPtr.Zero, 2);
+            string text = PdfText(pdf);
+            File.Delete(pdf);
+            return text;
+        }
+
         static string PdfText(string pdf)
         {
             var p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
@@ -315,7 +364,11 @@ namespace AllaRia.Tests
             string[] added = Directory.GetFiles(reports).Except(before).ToArray();
             string report = File.ReadAllText(added.Single(f => f.EndsWith(".txt")));
             Assert.Contains("NullReferenceException: " + shown, report);
-            Assert.Contains(added, f => f.EndsWith(".png"));
+            using (var shot = new Bitmap(added.Single(f => f.EndsWith(".png"))))
+            {
+                Color first = shot.GetPixel(0, 0);
+                Assert.Contains(Enumerable.Range(0, shot.Width * shot.Height), i => shot.GetPixel(i % shot.Width, i / shot.Width) != first);
+            }
         }
     }
 }

@@ -265,9 +265,11 @@ namespace AllaRia2.Infrastructure
             if (form == null)
                 return null;
             using (Bitmap bmp = new Bitmap(form.Width, form.Height))
+            using (Graphics g = Graphics.FromImage(bmp))
             using (MemoryStream ms = new MemoryStream())
             {
-                form.DrawToBitmap(bmp, new Rectangle(0, 0, form.Width, form.Height));
+                // The form's area is taken from the screen: under Mono DrawToBitmap draws only the background.
+                g.CopyFromScreen(form.Location, Point.Empty, form.Size);
                 bmp.Save(ms, ImageFormat.Png);
                 return ms.ToArray();
             }

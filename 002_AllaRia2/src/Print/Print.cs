@@ -144,12 +144,14 @@ namespace AllaRia2.Print
 
             bool printFormatedReport = false;
             // The layout question is asked only in the interactive mode and only for pages wider
-            // than 400 points. Silent output always uses the formatted layout.
-            if (!silent && print1.PageWidth > 400)
+            // than 400 points. Silent output uses the formatted layout. Either needs the
+            // registry's answer.
+            if (!silent && mr.Mark != null && print1.PageWidth > 400)
                 if (MessageBox.Show("Печатать протокол как на сайте?", "Тип протокола", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     printFormatedReport = true;
 
-            if (silent || printFormatedReport)
+            // That layout is the registry's answer laid out, so without an answer the other is printed.
+            if ((silent || printFormatedReport) && mr.Mark != null)
             {
                 // Wide pages get 10 mm margins on both sides. Otherwise the silent values of 30/25
                 // mm, or 0 in interactive mode, stay in place.
@@ -271,12 +273,14 @@ namespace AllaRia2.Print
                 // bool.Parse accepts only "true" or "false", in any case and with surrounding
                 // spaces. Any other value of mark_type_valid, including null, throws.
                 tt.AddRow(new string[] { "4.1", "Тип марки", mr.Mark.Тип_марки, bool.Parse(mr.Mark.mark_type_valid) ? "Совпадает" : "Не совпадает" });
-                // This block is not inside the DMvalid check, so mr.DM must be non-null and long
-                // enough for Substring(4, 3) and Substring(7, 8 or 9) here as well.
-                str = mr.DM.Substring(4, 3);
-                tt.AddRow(new string[] { "4.2", "Серия марки", mr.Mark.Серия, mr.Mark.Серия == str ? "Совпадает" : "Не совпадает" });
-                str = mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8); // так как в первом сиволе Страна = 0, а не Китай, то серия длиннее на 1 и номер начинается с 2
-                tt.AddRow(new string[] { "4.3", "Номер марки", mr.Mark.Номер, mr.Mark.Номер == str ? "Совпадает" : "Не совпадает" });
+                // The series and number rows slice the DataMatrix, so they too need one.
+                if (DMvalid)
+                {
+                    str = mr.DM.Substring(4, 3);
+                    tt.AddRow(new string[] { "4.2", "Серия марки", mr.Mark.Серия, mr.Mark.Серия == str ? "Совпадает" : "Не совпадает" });
+                    str = mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8); // так как в первом сиволе Страна = 0, а не Китай, то серия длиннее на 1 и номер начинается с 2
+                    tt.AddRow(new string[] { "4.3", "Номер марки", mr.Mark.Номер, mr.Mark.Номер == str ? "Совпадает" : "Не совпадает" });
+                }
                 // When the registry barcode is empty, the scanned PDF417 is shown in its place,
                 // consistent with the match rule above.
                 tt.AddRow(new string[] { "4.4", "Штрих код", string.IsNullOrEmpty(mr.Mark.Штрихкод) ? mr.Pdf417 : mr.Mark.Штрихкод, string.IsNullOrEmpty(mr.Mark.Штрихкод) ? "Совпадает" : "Не совпадает" });
@@ -580,15 +584,17 @@ namespace AllaRia2.Print
             YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Проверка контрольной суммы марки: ", mr.ResultCount == 0 || mr.Mark == null || mr.Mark.Валидность_контрольной_суммы == null ? "Не проводилась" : mr.Mark.Валидность_контрольной_суммы == "1" || mr.Mark.Валидность_контрольной_суммы.ToLower() == "true" ? "Прошла" : "Ошибка" );
 
             string errMsg = "Данные на марке не соответствуют данным штрихкода:\n";
-            // Each check counts as passed when Mark is null, so the error box below only appears
-            // for a mark that was found in the registry.
-            bool typeOk = mr.Mark == null || mr.DM.StartsWith(mr.Mark.gzcode.ToString());
+            // Each check counts as passed when Mark is null or no DataMatrix was scanned, so the
+            // error box below only appears for a mark found in the registry and a DataMatrix to
+            // compare it with.
+            bool noDM = string.IsNullOrEmpty(mr.DM);
+            bool typeOk = mr.Mark == null || noDM || mr.DM.StartsWith(mr.Mark.gzcode.ToString());
             if (!typeOk)
                 errMsg += string.Format("Тип марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(0, 3), mr.Mark.gzcode);
-            bool seriesOk = mr.Mark == null || mr.Mark.Серия == mr.DM.Substring(4, 3);
+            bool seriesOk = mr.Mark == null || noDM || mr.Mark.Серия == mr.DM.Substring(4, 3);
             if (!seriesOk)
                 errMsg += string.Format("Серия марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(4, 3),mr.Mark.Серия);
-            bool numOk = mr.Mark == null || mr.Mark.Номер == mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8);
+            bool numOk = mr.Mark == null || noDM || mr.Mark.Номер == mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8);
             if (!numOk)
                 errMsg += string.Format("Номер марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(7,mr.DM.StartsWith("1") ? 9 : 8),mr.Mark.Номер);
             if (mr.Mark != null && !string.IsNullOrEmpty(mr.Mark.Штрихкод))
