@@ -235,7 +235,6 @@ namespace AllaRia.Tests
             old.GetMarkInfo();
             var unknown = new MarkRequest(Unknown);
             unknown.GetMarkInfo();
-            Program.Org = null;
             string site = null, control, silent;
             FieldInfo silentMode = typeof(AllaRia2.Print.Print).GetField("silent", BindingFlags.NonPublic | BindingFlags.Static);
             using (var d = new Dialogs())

@@ -268,7 +268,7 @@ namespace AllaRia2.Infrastructure
             using (Graphics g = Graphics.FromImage(bmp))
             using (MemoryStream ms = new MemoryStream())
             {
-                // The form's area is taken from the screen: under Mono DrawToBitmap draws only the background.
+                // Область формы берется с экрана: под Mono DrawToBitmap рисует только фон.
                 g.CopyFromScreen(form.Location, Point.Empty, form.Size);
                 bmp.Save(ms, ImageFormat.Png);
                 return ms.ToArray();
