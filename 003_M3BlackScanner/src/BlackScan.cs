@@ -478,10 +478,6 @@ namespace M3BlackScanner
 
             _scanner.RegHotKey(1, m_nHotKeyWM, true);
 
-            // Clearing this means the disabled-scanner event below never signals a waiting
-            // ScanWait, which then runs to its timeout.
-            isWaitingEvents = false;
-
             // When not enabled, subscribers get a single "Scanner Disabled" entry with
             // SDK_REGISTER_EVENT_ERROR instead of a read.
             if (!IsEnabled)
@@ -514,13 +510,10 @@ namespace M3BlackScanner
             // data handler clears it again after the first signal.
             isWaitingEvents = true;
 
-            // The timeout argument is always replaced here, so callers get a 10000 ms wait
-            // whatever they pass; the decoder is given 10000/1000 = 10 seconds.
-            timeout = 10000;
-
             // Cleared so a result left over from an earlier scan is not returned; null after the
-            // wait means nothing arrived in time.
+            // wait means nothing arrived in time. The handle is reset for the same reason.
             currentData = null;
+            waitHandle.Reset();
 
                 DECODER_PARAMS dec_params = new DECODER_PARAMS();
 
@@ -546,8 +539,6 @@ namespace M3BlackScanner
 
                 scanThread.Join();
 
-                // waitHandle is never reset in the code shown, so once set by an earlier result
-                // this wait can return immediately.
                 waitHandle.WaitOne(timeout, false);
 
             // A timeout or a disabled scanner yields an empty string with E_COMM_ERROR;
@@ -651,7 +642,8 @@ namespace M3BlackScanner
         public void Dispose()
         {
             Logger.LogMessage("Dispose.Started");
-            if (_scanner == null)
+            // Only the newest Scanner owns the shared imager; an older one leaves it alone.
+            if (_scanner == null || _DisposePrev != this)
             {
                 Logger.LogMessage("_scanner = null");
                 return;

@@ -56,14 +56,34 @@ namespace AllaRia.Tests
         }
 
         [Fact]
-        public async Task ScanWait_returns_the_read_or_E_COMM_ERROR_on_timeout()
+        public async Task ScanWait_returns_the_read_as_it_comes_or_E_COMM_ERROR_on_timeout()
         {
             File.WriteAllText(input, "PDF417\t" + Pdf417 + "\n");
-            ScanData read = await Task.Run(() => scanner.ScanWait(1000));
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            ScanData read = await Task.Run(() => scanner.ScanWait(8000));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 4000);
             Assert.Equal((Results.SUCCESS, SCANTYPES.PDF417, Pdf417), (read.Result, read.Type, read.Text));
             File.WriteAllText(input, "DataMatrix\t" + new string('D', 31) + "\n");
             ScanData none = await Task.Run(() => scanner.ScanWait(1000));
             Assert.Equal((Results.E_COMM_ERROR, SCANTYPES.UNKNOWN, ""), (none.Result, none.Type, none.Text));
+        }
+
+        [Fact]
+        public async Task Disposing_an_older_scanner_leaves_the_newer_one_reading()
+        {
+            var newer = (iBarScan)Utils.LoadClassFromLib(Lib, "Scanner");
+            try
+            {
+                scanner.Dispose();
+                newer.EnableDecoder(SCANTYPES.PDF417);
+                File.WriteAllText(input, "PDF417\t" + Pdf417 + "\n");
+                ScanData read = await Task.Run(() => newer.ScanWait(3000));
+                Assert.Equal((Results.SUCCESS, Pdf417), (read.Result, read.Text));
+            }
+            finally
+            {
+                newer.Dispose();
+            }
         }
 
         [Fact]
