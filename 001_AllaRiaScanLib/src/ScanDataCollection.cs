@@ -26,15 +26,12 @@ namespace AllaRia.ScanLib
             get { return _current; }
         }
 
-        /// <summary>
-        /// Advances the position but never sets _current, so Current always returns null; foreach
-        /// goes through GetEnumerator on the list instead.
-        /// </summary>
         public Boolean MoveNext()
         {
             if (_position < _data.Count - 1)
             {
                 _position++;
+                _current = _data[_position];
                 return true;
             }
             else

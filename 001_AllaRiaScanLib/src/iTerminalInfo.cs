@@ -235,8 +235,7 @@ namespace AllaRia.ScanLib
             li_param.hCompletionPort = IntPtr.Zero;
             int ret = NativeTapi.lineInitializeEx(out hLineApp, IntPtr.Zero, IntPtr.Zero, null, out dwDevNum, ref dwAPI_VERSION, ref li_param);
 
-            // Early returns after this point skip lineShutdown and lineClose, leaving the handles
-            // open.
+            // Early returns after this point first close what was opened.
             if (ret != 0)
                 return;
 
@@ -248,7 +247,10 @@ namespace AllaRia.ScanLib
             LINEEXTENSIONID lpExtensionID;
             ret = NativeTapi.lineNegotiateAPIVersion(hLineApp, 0, dwAPILowVersion, dwAPIHighVersion, out lpdwAPIVersion, out lpExtensionID);
             if (ret != 0)
+            {
+                NativeTapi.lineShutdown(hLineApp);
                 return;
+            }
 
             //LineOpen
             IntPtr hLine = IntPtr.Zero;
@@ -259,7 +261,10 @@ namespace AllaRia.ScanLib
                 0x00000004,
                 IntPtr.Zero);
             if (ret != 0)
+            {
+                NativeTapi.lineShutdown(hLineApp);
                 return;
+            }
 
             //LineGetGeneralInfo
             //При первом вызове заполняется информация о необходимом размере.
@@ -289,7 +294,11 @@ namespace AllaRia.ScanLib
             ret = NativeTapi.lineGetGeneralInfo(hLine, tempByteArray);
 
             if (ret != 0)
+            {
+                NativeTapi.lineClose(hLine);
+                NativeTapi.lineShutdown(hLineApp);
                 return;
+            }
 
             Int32 tempSize;
             Int32 tempOffset;
