@@ -112,8 +112,7 @@ namespace AllaRia2
                 _dbfile = Tools.GetCurrentDirectory()+"\\"+_dbfile;
             }
 
-            // CheckDb also returns false when v cannot be read, because GetScalar then yields 0.
-            // That case also leads to CreateDb.
+            // A database that cannot be read makes CheckDb throw, so its file is never recreated.
             if (!File.Exists(_dbfile) || (!CheckDb()))
             {
                 CreateDb();
@@ -275,7 +274,7 @@ namespace AllaRia2
             }
             catch (Exception e)
             {
-                tr.Rollback();
+                if (tr != null) tr.Rollback();
                 MessageBox.Show("Ошибка обновления базы данных" + "\n" + e.Message);
             }
             finally
@@ -463,9 +462,20 @@ namespace AllaRia2
         /// <returns> true - существует </returns>
         private bool CheckDb()
         {
-            // A missing v table also gives false here, because the failed query leaves the default
-            // 0.
-            return Convert.ToInt32(GetScalar(@"select count(*) from v")) > 0;
+            // Unlike GetScalar, a failed query is not taken for an empty v: the error is thrown,
+            // so a file held by another program is not deleted by CreateDb.
+            SqlCeConnection conn = new SqlCeConnection(GetCStr());
+            try
+            {
+                conn.Open();
+                SqlCeCommand cmd = conn.CreateCommand();
+                cmd.CommandText = @"select count(*) from v";
+                return Convert.ToInt32(cmd.ExecuteScalar()) > 0;
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         /// <summary>
@@ -577,7 +587,7 @@ namespace AllaRia2
         {
             List<SqlCeParameter> par = new List<SqlCeParameter>();
             par.Add(pa("id", id));
-            return GetScalar(@"select date from res where iid = @id", par.ToArray()).ToString();
+            return Convert.ToString(GetScalar(@"select date from res where iid = @id", par.ToArray()));
         }
 
         internal string getUploadingXML(int iid)

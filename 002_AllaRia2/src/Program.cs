@@ -53,7 +53,6 @@ namespace AllaRia2
                 Info = LibUtils.GetTerminalInfo();
 
                 DeviceInfo device;
-                bool registrationFailed = false;
                 while (true)
                 {
                     splash.SetProgress(40, "Проверка наличия новой версии");
@@ -82,16 +81,16 @@ namespace AllaRia2
                             if ((device == null) || (device.AuthKey == String.Empty) || (!String.IsNullOrEmpty(device.ErrorMessage)))
                                 return;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            registrationFailed = true;
-                            break;
+                            StartProc.SendError(ex);
+                            return;
                         }
                     }
                     else 
                         return;
                 } 
-                if (!registrationFailed && !String.IsNullOrEmpty(device.ErrorMessage))
+                if (!String.IsNullOrEmpty(device.ErrorMessage))
                 {
                     splash.SetStatus(device.ErrorMessage);
                     MessageBox.Show(device.ErrorMessage);

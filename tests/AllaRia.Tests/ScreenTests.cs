@@ -54,13 +54,13 @@ namespace AllaRia.Tests
         public void Scan_reads_again_after_a_wrong_format_then_stores_the_received_check()
         {
             int before = Program.db.getMaxCheckId();
-            Feed("PDF417\t" + Pdf.Substring(0, 60), "PDF417\t" + Pdf, "DataMatrix\t" + Dm);
+            Feed("PDF417\t" + Pdf.Substring(0, 60), "PDF417\t" + Pdf, "DataMatrix\t" + Dm.Substring(0, 15), "DataMatrix\t" + Dm);
             using (var d = new Dialogs())
             {
                 using (var frm = new frmScan { auto = true })
                     frm.ShowDialog();
                 d.Check();
-                Assert.Equal(new[] { "Формат штрихкода неверен" }, d.Texts);
+                Assert.Equal(new[] { "Формат штрихкода неверен", "Формат штрихкода неверен" }, d.Texts);
             }
             int id = Program.db.getMaxCheckId();
             Assert.Equal(before + 1, id);
@@ -117,6 +117,8 @@ namespace AllaRia.Tests
         {
             int got = Received();
             string file = null;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US"); // short dates with slashes
             using (var d = new Dialogs())
             using (var frm = new frmExport())
             {
@@ -126,7 +128,7 @@ namespace AllaRia.Tests
                     from.Value = DateTime.Today;
                     to.Value = DateTime.Today.AddDays(-1);
                     file = Path.Combine(StartProc.GetStoragePath(), string.Format("{0}_{1}_{2}_LOG.csv", Program.Info.GetIMEI(),
-                        from.Value.ToShortDateString(), to.Value.ToShortDateString()));
+                        from.Value.ToString("dd.MM.yyyy"), to.Value.ToString("dd.MM.yyyy")));
                     File.Delete(file);
                     Dialogs.Click(f, "menuItem2");
                     from.Value = new DateTime(2001, 1, 1);
@@ -140,6 +142,7 @@ namespace AllaRia.Tests
                 Assert.StartsWith("Выгружено " + Count() + " позиций", d.Texts[0]);
                 Assert.Equal("Не найдено проверок за этот период", d.Texts[1]);
             }
+            Thread.CurrentThread.CurrentCulture = culture;
             string[] lines = File.ReadAllLines(file, Encoding.Default);
             Assert.Equal(20, lines[0].Count(c => c == ';'));
             Assert.Equal(1 + Count(), lines.Length);
@@ -181,11 +184,10 @@ namespace AllaRia.Tests
         }
 
         [Fact]
-        public void Protocol_asks_security_and_organisation_takes_photos_writes_both_layouts_and_a_reprint_asks_nothing()
+        public void Protocol_asks_security_and_organisation_takes_photos_writes_both_layouts_a_reprint_asks_nothing_and_a_new_check_asks_again()
         {
-            int id = Received();
+            int id = Received(), next = Received();
             AppSettings.PrintPhoto = true;
-            typeof(frmMarkInfo).GetField("org", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             string pdf = Path.Combine(StartProc.GetStoragePath(), "Reports", "rep_7816543212_017_" + id + ".pdf"), site = null, control = null;
             int asked = 0;
             using (var d = new Dialogs())
@@ -216,16 +218,24 @@ namespace AllaRia.Tests
                 };
                 using (var frm = new frmMarkInfo(new MarkRequest(Program.db.getCheck(id))))
                     frm.ShowDialog();
+                d.Forms["frmMarkInfo"] = f =>
+                {
+                    Dialogs.Click(f, "menuItem1");
+                    Dialogs.Click(f, "menuItem2");
+                };
+                using (var frm = new frmMarkInfo(new MarkRequest(Program.db.getCheck(next))))
+                    frm.ShowDialog();
                 d.Check();
-                Assert.Equal(2, asked);
-                Assert.Equal(2, d.Texts.Count(t => t == "Печатать протокол как на сайте?"));
+                Assert.Equal(4, asked);
+                Assert.Equal(3, d.Texts.Count(t => t == "Печатать протокол как на сайте?"));
             }
             AppSettings.PrintPhoto = false;
             foreach (string side in new[] { "front", "mark" })
                 Assert.True(File.Exists(Path.Combine(StartProc.GetStoragePath(), "AllaRiaPhoto", "Capture_" + id + "_" + side + ".jpg")));
             Assert.Contains("Положительное", site);
             Assert.Contains("Невские погреба", control);
-            Assert.Equal(1, Program.db.GetScalar("select count(*) from [protocol] where ReqId = @id", new[] { Program.db.pa("id", id) }));
+            foreach (int check in new[] { id, next })
+                Assert.Equal(1, Program.db.GetScalar("select count(*) from [protocol] where ReqId = @id", new[] { Program.db.pa("id", check) }));
         }
 
         [Fact]

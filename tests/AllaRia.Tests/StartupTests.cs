@@ -130,6 +130,26 @@ namespace AllaRia.Tests
             // v2 input.barcode, v3 tab_org and protocol, v4 protocol.security, v5 check and nums
             foreach (var (table, column) in new[] { ("input", "barcode"), ("tab_org", "org_id"), ("protocol", "security"), ("[check]", "result"), ("nums", "checkId") })
                 Assert.True(Program.db.GetDataTable("select * from " + table).Columns.Contains(column), table + "." + column);
+
+            // a database held by another program is left as it is (SQLite gives up after 30 s)
+            new Organisation { INN = "7812456784", KPP = "781201001", ShortName = "Невские погреба" }.Save();
+            DBWork db = Program.db;
+            var other = new System.Data.SqlServerCe.SqlCeConnection("Data Source = '" + Terminal.DbFile + "';");
+            other.Open();
+            var exclusive = other.CreateCommand();
+            exclusive.CommandText = "BEGIN EXCLUSIVE";
+            exclusive.ExecuteNonQuery();
+            try
+            {
+                typeof(DBWork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                Assert.ThrowsAny<Exception>(() => StartProc.ActivateDB(null));
+            }
+            finally
+            {
+                other.Close();
+                typeof(DBWork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
+            }
+            Assert.Equal(1, db.GetScalar("select count(*) from tab_org"));
         }
     }
 }

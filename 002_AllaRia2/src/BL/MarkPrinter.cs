@@ -37,8 +37,9 @@ namespace AllaRia2.BL
 
             string result = string.Empty;
             // Only the start is anchored, so any text after 3 digits, a dash and 11 digits is
-            // accepted; an empty result means valid.
-            if (!System.Text.RegularExpressions.Regex.IsMatch(dm, "^\\d{3}-\\d{11}"))
+            // accepted (12 when the type starts with "1": its number has 9 digits, which the
+            // screens and the protocol cut out); an empty result means valid.
+            if (!System.Text.RegularExpressions.Regex.IsMatch(dm, "^(1\\d{2}-\\d{12}|[02-9]\\d{2}-\\d{11})"))
                 result += "Формат штрихкода неверен";
             return result;
         }
@@ -271,7 +272,7 @@ namespace AllaRia2.BL
                 get
                 {
                     if (q3 != string.Empty)
-                        return string.Format("{1} {2}",q3,q1, q2);
+                        return string.Format("{0} {1} {2}",q3,q1, q2);
                     // q2 is a string, so the 000000 format has no effect and q2 is printed as
                     // stored.
                     return string.Format("{0} {1:000000}", q1, q2);
@@ -378,7 +379,7 @@ namespace AllaRia2.BL
             }
             catch (Exception) { }
             //Импортер - для импортных марок
-            if (Страна.ToLower() != "россия")
+            if (Страна != null && Страна.ToLower() != "россия")
                 markinfo += string.Format("Импортер: {0}/{1} {2}\r\n", ИНН, КПП, Организация);
             //Продукция
             try

@@ -203,8 +203,8 @@ namespace AllaRia2.Print
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
 
                 // The comparison rows that slice the DataMatrix are shown only when a DataMatrix
-                // was scanned.
-                bool DMvalid = mr.DM != null && mr.DM.ToString() != string.Empty;
+                // was scanned that is long enough to hold the series and number.
+                bool DMvalid = mr.DM != null && mr.DM.Length >= 7 + (mr.DM.StartsWith("1") ? 9 : 8);
                 tt = new TextTable(0, YLeftmargin, pageWidth);
                 tt.Columns.Add(new TextColumn(pageWidth * 0.12));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.77));
@@ -217,8 +217,7 @@ namespace AllaRia2.Print
                     tt.AddRow(new string[] { "Серия марки", mr.Mark.Серия, mr.Mark.Серия == str ? "Совпадает" : "Не совпадает" });
                     // DataMatrix layout as read here: characters 4-6 are the series, and the
                     // number starts at index 7. It is 9 characters long when the code starts with
-                    // "1" and 8 otherwise, so the string needs at least 16 or 15 characters or
-                    // Substring throws.
+                    // "1" and 8 otherwise, so the string needs at least 16 or 15 characters.
                     str = mr.DM.Substring(7, mr.DM.StartsWith("1")? 9 : 8); // так как в первом сиволе Страна = 0, а не Китай, то серия длиннее на 1 и номер начинается с 2
                     tt.AddRow(new string[] { "Номер марки", mr.Mark.Номер, mr.Mark.Номер == str ? "Совпадает" : "Не совпадает" });
 
@@ -586,17 +585,18 @@ namespace AllaRia2.Print
             string errMsg = "Данные на марке не соответствуют данным штрихкода:\n";
             // Each check counts as passed when Mark is null or no DataMatrix was scanned, so the
             // error box below only appears for a mark found in the registry and a DataMatrix to
-            // compare it with.
+            // compare it with. One too short for the series and number is a mismatch.
             bool noDM = string.IsNullOrEmpty(mr.DM);
+            bool shortDM = !noDM && mr.DM.Length < 7 + (mr.DM.StartsWith("1") ? 9 : 8);
             bool typeOk = mr.Mark == null || noDM || mr.DM.StartsWith(mr.Mark.gzcode.ToString());
             if (!typeOk)
-                errMsg += string.Format("Тип марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(0, 3), mr.Mark.gzcode);
-            bool seriesOk = mr.Mark == null || noDM || mr.Mark.Серия == mr.DM.Substring(4, 3);
+                errMsg += string.Format("Тип марки (DM){0} не соответствует (PDF){1}\n", shortDM ? mr.DM : mr.DM.Substring(0, 3), mr.Mark.gzcode);
+            bool seriesOk = mr.Mark == null || noDM || !shortDM && mr.Mark.Серия == mr.DM.Substring(4, 3);
             if (!seriesOk)
-                errMsg += string.Format("Серия марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(4, 3),mr.Mark.Серия);
-            bool numOk = mr.Mark == null || noDM || mr.Mark.Номер == mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8);
+                errMsg += string.Format("Серия марки (DM){0} не соответствует (PDF){1}\n", shortDM ? mr.DM : mr.DM.Substring(4, 3),mr.Mark.Серия);
+            bool numOk = mr.Mark == null || noDM || !shortDM && mr.Mark.Номер == mr.DM.Substring(7, mr.DM.StartsWith("1") ? 9 : 8);
             if (!numOk)
-                errMsg += string.Format("Номер марки (DM){0} не соответствует (PDF){1}\n", mr.DM.Substring(7,mr.DM.StartsWith("1") ? 9 : 8),mr.Mark.Номер);
+                errMsg += string.Format("Номер марки (DM){0} не соответствует (PDF){1}\n", shortDM ? mr.DM : mr.DM.Substring(7,mr.DM.StartsWith("1") ? 9 : 8),mr.Mark.Номер);
             if (mr.Mark != null && !string.IsNullOrEmpty(mr.Mark.Штрихкод))
                 errMsg += "Штрих код не верен \n";
 

@@ -60,7 +60,7 @@ namespace AllaRia2.Print
                 for (int i = 0; i < Table.Columns.Count; i++)
                 {
                     merge m = inMerge(i);
-                    var col = _res == null ? new TextColumn(Table.Columns[i]) : _res[i];
+                    var col = _res == null ? new TextColumn(Table.Columns[i]) : _res[ResIndex(i)];
                     if (m == null)
                     {
                         res.Add(col);
@@ -75,10 +75,13 @@ namespace AllaRia2.Print
                         // the first merged column.
                         i = m.first-1;
                         for (; i <= m.last -1; i++) _col.Width += Table.Columns[i].Width;
+                        // The outer loop goes on with the column after the merge.
+                        i = m.last - 1;
                         res.Add(_col);
                     }
                 }
                 _res = res;
+                built = Merge.Count;
                 structChanged = false;
                 return _res;
             }
@@ -88,6 +91,20 @@ namespace AllaRia2.Print
         /// </summary>
         bool structChanged = true;
         List<merge> Merge = new List<merge>();
+        /// <summary>
+        /// How many merges _res was built with; merges added later are not in it yet.
+        /// </summary>
+        int built;
+        /// <summary>
+        /// The index in _res of table column i (0-based), counting the merges _res was built with.
+        /// </summary>
+        private int ResIndex(int i)
+        {
+            int k = i;
+            for (int n = 0; n < built; n++)
+                if (Merge[n].first - 1 < i) k -= Math.Min(i, Merge[n].last - 1) - (Merge[n].first - 1);
+            return k;
+        }
         /// <summary>
         /// Takes a 0-based table index and compares it against 1-based merge bounds. Returns the
         /// first merge covering it, or null.
@@ -190,7 +207,7 @@ namespace AllaRia2.Print
         }
         public TextRow AddRow()
         {
-            var _row = new TextRow() { Table = this };
+            var _row = new TextRow(new string[0], this);
             _rows.Add(_row);
             return _row;
         }

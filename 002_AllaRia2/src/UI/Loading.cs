@@ -120,8 +120,8 @@ namespace AllaRia2.UI {
 		private ProgressBar pb1;
 
 		/// <summary>
-		/// The bar is created only once. Later calls return the same bar, placed 10 px above
-		/// prgDownload with the same width.
+		/// The bar is created once until DeleteProgressBar. Later calls return the same bar, placed
+		/// 10 px above prgDownload with the same width.
 		/// </summary>
 		public ProgressBar AddProgressBar() {
 			if(pb1 == null) {
@@ -138,6 +138,7 @@ namespace AllaRia2.UI {
 		public void DeleteProgressBar() {
 			if(pb1 != null) {
 				Controls.Remove(pb1);
+				pb1 = null;
 			}
 			Application.DoEvents();
 		}
@@ -215,6 +216,7 @@ namespace AllaRia2.UI {
 		/// <summary> Clean up any resources being used. </summary>
 		protected override void Dispose(bool disposing) {
 			if(disposing) {
+				timer1.Dispose();
 				if(components != null) {
 					components.Dispose();
 				}

@@ -126,6 +126,7 @@ namespace AllaRia2.UI
         {
             frmMarkInfo Mark = new frmMarkInfo(list) {archive=true};
             Mark.ShowDialog();
+            Mark.Dispose();
             HistoryView();
         }
     }

@@ -37,10 +37,11 @@ namespace AllaRia2.UI
                     pb.Maximum = data.Rows.Count;
                     pb.Visible = true;
                     var j = 0;
-                    // The name is IMEI_from_to_LOG, using the picker dates as entered, not sorted.
+                    // The name is IMEI_from_to_LOG, using the picker dates as entered, not sorted, in
+                    // the terminal's dd.MM.yyyy whatever the culture (slashes would split the path).
                     string title = string.Format("{3}_{0}_{1}_{2}",
-                        dtp.Value.ToShortDateString(),
-                        dtp1.Value.ToShortDateString(),
+                        dtp.Value.ToString("dd.MM.yyyy"),
+                        dtp1.Value.ToString("dd.MM.yyyy"),
                         "LOG",
                         Program.Info.GetIMEI()
                         );
@@ -97,7 +98,7 @@ namespace AllaRia2.UI
                                 }
                                 catch
                                 {
-                                    menuItem2.Enabled = true; menuItem1.Enabled = true;
+                                    menuItem1.Enabled = true;
                                 }
 
                                 // A row that throws during conversion is still written with
@@ -107,9 +108,9 @@ namespace AllaRia2.UI
                                 pb.Value = j;
                                 Application.DoEvents();
                             }
-                            // The rate divides the total row count by seconds since the click. For
+                            // The rate divides the rows written by seconds since the click. For
                             // example, 200 rows in 10 s gives 20.
-                            MessageBox.Show(String.Format("Выгружено {0} позиций. {1} п/с", j.ToString(), data.Rows.Count / System.DateTime.Now.Subtract(tm).TotalSeconds));
+                            MessageBox.Show(String.Format("Выгружено {0} позиций. {1} п/с", j.ToString(), j / System.DateTime.Now.Subtract(tm).TotalSeconds));
                         }
                     }
                     catch (System.IO.IOException mex)

@@ -53,10 +53,11 @@ namespace AllaRia2.UI
                 label.Visible = false;
                 return;
             }
-            Bitmap canvas = new Bitmap(100, 200);
+            using (Bitmap canvas = new Bitmap(100, 200))
             using (Graphics g = Graphics.FromImage(canvas))
+            using (Font font = new Font(label.Font.Name, label.Font.Size + 1, label.Font.Style))
             {
-                SizeF size = g.MeasureString(label.Text, new Font(label.Font.Name, label.Font.Size + 1, label.Font.Style));
+                SizeF size = g.MeasureString(label.Text, font);
                 // Estimated line count. Example: text 250 px wide in a 240 px label gives
                 // round(1.04) = 1; since 1*240 <= 250 the next line raises it to 2, so the height
                 // is twice the measured line height.
@@ -146,6 +147,8 @@ namespace AllaRia2.UI
             DataTable t = Program.db.GetDataTable("select * from [protocol] where ReqId = @ReqId", par.ToArray());
             if (t.Rows.Count <= 0)
             {
+                // A check without a protocol row gets its organisation chosen for it.
+                org = null;
                 if (Program.ti.ov)
                 {
                     securityForm frm = new securityForm();
@@ -167,8 +170,6 @@ namespace AllaRia2.UI
             }
             else
             {
-                // org is static, so the chosen organisation carries over to later instances of
-                // this form.
                 org=new Organisation()[int.Parse(t.Rows[0]["org_id"].ToString())];
                 Program.CheckedOrg = org;
                 if (t.Columns.Contains("security"))
@@ -193,7 +194,11 @@ namespace AllaRia2.UI
                     GetOrg go = new GetOrg();
                     // Cancelling the organisation dialog stops the printout before any photo or
                     // insert.
-                    if (go.ShowDialog() == DialogResult.Cancel) return;
+                    if (go.ShowDialog() == DialogResult.Cancel)
+                    {
+                        go.Dispose();
+                        return;
+                    }
                     org = go.Org;
                     Program.CheckedOrg = org;
                     go.Dispose();
@@ -293,7 +298,7 @@ namespace AllaRia2.UI
         /// <summary>
         /// Opens the camera and returns the saved file path, or null when the user declines a retry
         /// or an exception was shown. The camera's Resolution registry value is set to 6 for the
-        /// shot and restored afterwards.
+        /// shot and restored afterwards (removed again when there was none).
         /// </summary>
         private string GetPhoto(string Title, string side)
         {
@@ -308,7 +313,7 @@ namespace AllaRia2.UI
 
                 using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Pictures\Camera\USER"))
                 {
-                    // -1 marks a missing value, in which case nothing is restored.
+                    // -1 marks a missing value, which is removed again afterwards.
                     object o =  rk.GetValue("Resolution", -1);
                     oldResolution = (int)o;
                     rk.Close();
@@ -366,12 +371,14 @@ namespace AllaRia2.UI
                     {
                         // Runs on every exit path, including returns and retries, so the user's
                         // camera setting is not left changed.
-                        if (oldResolution != -1)
-                            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Pictures\Camera\USER"))
-                            {
+                        using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Pictures\Camera\USER"))
+                        {
+                            if (oldResolution != -1)
                                 rk.SetValue("Resolution", oldResolution);
-                                rk.Close();
-                            }
+                            else
+                                rk.DeleteValue("Resolution", false);
+                            rk.Close();
+                        }
                     }
                 }
                 break;
@@ -408,6 +415,7 @@ namespace AllaRia2.UI
                     lblProduct.Text = "Данные еще не получены";
                     lblProducer.Text = "Данные еще не получены";
                     lblImporter.Text = Program.offline ? "Автономный режим" : "";
+                    lblImporter.Visible = true;
 
                     stCert.BackColor = Color.LightGray;
                     stChecksum.BackColor = Color.LightGray;
@@ -442,7 +450,7 @@ namespace AllaRia2.UI
 
                     // "--" in the act number means the stamp has no defect act, and the line stays
                     // empty.
-                    lblMore.Text = String.Format("{0}", markInfo.Mark.Номер_акта_о_браке != "--" ? String.Format("Брак: Акт №{0} от {1}", markInfo.Mark.Номер_акта_о_браке, markInfo.Mark.Дата_акта, markInfo.Mark.Причина_списания) : "");
+                    lblMore.Text = String.Format("{0}", markInfo.Mark.Номер_акта_о_браке != "--" ? String.Format("Брак: Акт №{0} от {1}\n{2}", markInfo.Mark.Номер_акта_о_браке, markInfo.Mark.Дата_акта, markInfo.Mark.Причина_списания) : "");
 
                     if (!dmValid())
                     {
@@ -468,6 +476,7 @@ namespace AllaRia2.UI
                     lblProduct.Text = err;
                     lblProducer.Text = err;
                     lblImporter.Text = Program.offline ? "Автономный режим" : "";
+                    lblImporter.Visible = true;
 
                     stCert.BackColor = Color.LightGray;
                     stChecksum.BackColor = Color.LightGray;

@@ -91,6 +91,7 @@ namespace AllaRia2.UI {
 						}
 					} catch(Exception) {
 						MessageBox.Show("Не удалось инициализировать сканер. Сканирование недоступно.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+						return;
 					}
 				}
 				ScanInit(SCANTYPES.PDF417);

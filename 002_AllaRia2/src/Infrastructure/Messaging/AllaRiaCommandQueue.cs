@@ -178,6 +178,11 @@ namespace AllaRia2.Infrastructure.Messaging
                     _msgRecvQueue.Close();
                     _msgRecvQueue = null;
                 }
+                if (_msgSendQueue != null)
+                {
+                    _msgSendQueue.Close();
+                    _msgSendQueue = null;
+                }
             }
             catch (Exception)
             {
