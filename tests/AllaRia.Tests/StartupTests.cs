@@ -134,6 +134,7 @@ namespace AllaRia.Tests
             // a database held by another program is left as it is (SQLite gives up after 30 s)
             new Organisation { INN = "7812456784", KPP = "781201001", ShortName = "Невские погреба" }.Save();
             DBWork db = Program.db;
+            FieldInfo instance = typeof(DBWork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             var other = new System.Data.SqlServerCe.SqlCeConnection("Data Source = '" + Terminal.DbFile + "';");
             other.Open();
             var exclusive = other.CreateCommand();
@@ -141,13 +142,13 @@ namespace AllaRia.Tests
             exclusive.ExecuteNonQuery();
             try
             {
-                typeof(DBWork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                instance.SetValue(null, null);
                 Assert.ThrowsAny<Exception>(() => StartProc.ActivateDB(null));
             }
             finally
             {
                 other.Close();
-                typeof(DBWork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
+                instance.SetValue(null, db);
             }
             Assert.Equal(1, db.GetScalar("select count(*) from tab_org"));
         }
