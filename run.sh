@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")"
 dotnet build AllaRia.slnx -v q -nologo
 mkdir -p /Windows/Scanner
-cp 003_M3BlackScanner/bin/Debug/net48/Scanner.dll 003_M3BlackScanner/bin/Debug/net48/M3Sdk.dll /Windows/Scanner/
+cp M3BlackScanner/bin/Debug/net48/Scanner.dll M3BlackScanner/bin/Debug/net48/M3Sdk.dll /Windows/Scanner/
 export ALLARIA_SERVICE_URL=${ALLARIA_SERVICE_URL:-http://127.0.0.1:7076}
 export IMAGER_INPUT=${IMAGER_INPUT:-/tmp/allaria-imager.txt}
 export MONO_IOMAP=all MONO_PATH=/Windows/Scanner LANG=ru_RU.UTF-8
@@ -17,7 +17,7 @@ if ! curl -sf "$ALLARIA_SERVICE_URL/speedtest" >/dev/null; then
     sleep 2
 fi
 echo "Scanner input: $IMAGER_INPUT (lines <symbology><TAB><text>)"
-cd 002_AllaRia2/bin/Debug/net48
+cd AllaRia2/bin/Debug/net48
 # Without a window manager Mono never activates a window (the archive fills its list on activation): under
 # xvfb-run, openbox is started when it is installed.
 if [ -z "$DISPLAY" ]; then
