@@ -272,11 +272,11 @@ namespace AllaRia.ScanLib
             // The first call gets a buffer just the struct size, with dwTotalSize in bytes 0-3, so
             // TAPI reports the size it needs.
             byte[] tempByteArray = new byte[LINEGENERALINFOsize];
-            Byte[] ass = BitConverter.GetBytes(LINEGENERALINFOsize);
+            Byte[] sizeBytes = BitConverter.GetBytes(LINEGENERALINFOsize);
             int i;
-            for (i = 0; i < ass.Length; i++)
+            for (i = 0; i < sizeBytes.Length; i++)
             {
-                tempByteArray[i] = ass[i];
+                tempByteArray[i] = sizeBytes[i];
             }
             ret = NativeTapi.lineGetGeneralInfo(hLine, tempByteArray);
             // dwNeededSize sits at offset 4, the second Int32 of LINEGENERALINFO.
@@ -284,10 +284,10 @@ namespace AllaRia.ScanLib
 
             //При втором вызове запрашивается уже корректный размер.
             tempByteArray = new byte[TAPIbufferSize];
-            ass = BitConverter.GetBytes(TAPIbufferSize);
-            for (i = 0; i < ass.Length; i++)
+            sizeBytes = BitConverter.GetBytes(TAPIbufferSize);
+            for (i = 0; i < sizeBytes.Length; i++)
             {
-                tempByteArray[i] = ass[i];
+                tempByteArray[i] = sizeBytes[i];
             }
             // Only this second call's result is checked; the first is expected to report a short
             // buffer.

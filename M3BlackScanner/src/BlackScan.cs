@@ -37,7 +37,6 @@ namespace M3BlackScanner
 
         public static void LogMessage(string strMsg)
         {
-            string path = LogFilePath;
         }
 
     }
@@ -51,15 +50,15 @@ namespace M3BlackScanner
        private bool isWaitingEvents = false;
         /// <summary>
         /// The imager is static and shared by all instances; only the newest Scanner owns it, as
-        /// tracked by _DisposePrev.
+        /// tracked by _owner.
         /// </summary>
         private static Imager _scanner = null;
-        private static Scanner _DisposePrev = null;
+        private static Scanner _owner = null;
         private static Scanner FirstObject = null;
         private bool _isOpened;
         private int _timeout;
         private static int ObjectCounter = 0;
-        private bool hr_Enabled = false;
+        private bool _enabled = false;
 
         public AllaRia.ScanLib.ScanData setCurrentData
         {
@@ -94,15 +93,15 @@ namespace M3BlackScanner
 
             // The previous owner is disposed before _scanner is replaced, so its Dispose still
             // closes the old imager rather than the new one.
-            if (_scanner != null && _DisposePrev != null)
+            if (_scanner != null && _owner != null)
             {
-                _DisposePrev.Dispose();
-                _DisposePrev = null;
+                _owner.Dispose();
+                _owner = null;
             }
             
             _scanner = new Imager();
 
-            _DisposePrev = this;
+            _owner = this;
 
             Open();
 
@@ -204,20 +203,18 @@ namespace M3BlackScanner
             decoder.bHANXIN = false;
             decoder.bGRIDMATRIX = false;
 
-            bool result=_scanner.SetSymbology(ref decoder);
-
-            return result;
+            return _scanner.SetSymbology(ref decoder);
         }
 
         /// <summary>
         /// Matching ignores case; any name containing "qr" maps to QR, and all other names map to
         /// UNKNOWN.
         /// </summary>
-        protected SCANTYPES TypeConvert(string decoderTypes)
+        protected SCANTYPES TypeConvert(string symbologyName)
         {
-            decoderTypes = decoderTypes.ToLower();
+            symbologyName = symbologyName.ToLower();
 
-            switch (decoderTypes)
+            switch (symbologyName)
             {
                 case "datamatrix":
                     return SCANTYPES.DATAMATRIX;
@@ -232,7 +229,7 @@ namespace M3BlackScanner
                 case "pdf-417":
                     return SCANTYPES.PDF417;
                 default:
-                    if (decoderTypes.Contains("qr"))
+                    if (symbologyName.Contains("qr"))
                     {
                         return SCANTYPES.QRCODE;
                     }
@@ -253,7 +250,7 @@ namespace M3BlackScanner
                 return;
             }
 
-            bool IsEnabled = _isOpened;
+            bool wasOpen = _isOpened;
             if (!_isOpened)
             {
                 Open();    // enable module;
@@ -286,7 +283,7 @@ namespace M3BlackScanner
 
             _scanner.SetSymbology(ref decoder);
 
-            if (!IsEnabled)
+            if (!wasOpen)
             {
                 Close();
             }
@@ -361,10 +358,10 @@ namespace M3BlackScanner
                     _scanner.SetPDF417(ref pdf417);
                     break;
                 case AllaRia.ScanLib.SCANTYPES.QRCODE:
-                    QR_PARAMS qr_x = new QR_PARAMS();
-                    _scanner.GetQR(ref qr_x);
-                    qr_x.nMinLen = (int)length;
-                    _scanner.SetQR(ref qr_x);
+                    QR_PARAMS qr = new QR_PARAMS();
+                    _scanner.GetQR(ref qr);
+                    qr.nMinLen = (int)length;
+                    _scanner.SetQR(ref qr);
                     break;
             }
         }
@@ -394,10 +391,10 @@ namespace M3BlackScanner
                     _scanner.SetPDF417(ref pdf417);
                     break;
                 case AllaRia.ScanLib.SCANTYPES.QRCODE:
-                    QR_PARAMS qr_x = new QR_PARAMS();
-                    _scanner.GetQR(ref qr_x);
-                    qr_x.nMaxLen = (int)length;
-                    _scanner.SetQR(ref qr_x);
+                    QR_PARAMS qr = new QR_PARAMS();
+                    _scanner.GetQR(ref qr);
+                    qr.nMaxLen = (int)length;
+                    _scanner.SetQR(ref qr);
                     break;
             }
         }
@@ -408,21 +405,21 @@ namespace M3BlackScanner
                 return;
             }
 
-            // A second Open is skipped, so hr_Enabled stays as last set until Close.
+            // A second Open is skipped, so _enabled stays as last set until Close.
             if(_isOpened)
             {
                 return;
             }
             
-            // hr_Enabled becomes true even if Open fails; IsEnabled still reports false because it
+            // _enabled becomes true even if Open fails; IsEnabled still reports false because it
             // also checks _isOpened.
             _isOpened = _scanner.Open();
-                hr_Enabled = true;
+                _enabled = true;
             }
 
         public void Enable()
         {
-            hr_Enabled = true;
+            _enabled = true;
         }
 
         private void Close()
@@ -441,7 +438,7 @@ namespace M3BlackScanner
                 _isOpened = !_scanner.Close();
             }
 
-                hr_Enabled = false;
+                _enabled = false;
 
                 Logger.LogMessage("Close.finished");
         }
@@ -461,7 +458,7 @@ namespace M3BlackScanner
 
             _scanner.ReadCancel();
 
-                hr_Enabled = false;
+                _enabled = false;
 
                 Logger.LogMessage("Disable.finished");
             }
@@ -609,7 +606,7 @@ namespace M3BlackScanner
                     return false;
                 }
                 
-                return hr_Enabled;
+                return _enabled;
             }
          }
 
@@ -643,7 +640,7 @@ namespace M3BlackScanner
         {
             Logger.LogMessage("Dispose.Started");
             // Only the newest Scanner owns the shared imager; an older one leaves it alone.
-            if (_scanner == null || _DisposePrev != this)
+            if (_scanner == null || _owner != this)
             {
                 Logger.LogMessage("_scanner = null");
                 return;
@@ -652,12 +649,12 @@ namespace M3BlackScanner
             Clear();
             
             _scanner.UnRegHotKey(1);
-            bool HR = false;
+            bool closed = false;
             for (int i = 0; i < 3; i++)
             {
-                HR = _scanner.Close();
+                closed = _scanner.Close();
                 Thread.Sleep(300);
-                if (HR)
+                if (closed)
                 {
                     Logger.LogMessage("Dispose.true");
                     break;
