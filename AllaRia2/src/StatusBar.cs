@@ -33,14 +33,14 @@ namespace AllaRia2
             this.TextAlign = ContentAlignment.TopCenter;
             
             this.ForeColor = SystemColors.ControlText;
-            this.Click += new EventHandler(this.lblOffline_Click); 
+            this.Click += new EventHandler(this.StatusBar_Click); 
 
             this.ContextMenu = contextMenu1;
             this.contextMenu1.MenuItems.Add(menuItem3);
             this.contextMenu1.Popup += new EventHandler(this.contextMenu1_Popup);
             
             menuItem3.Text = "Режим";
-            menuItem3.Click += new EventHandler(Changestatus);
+            menuItem3.Click += new EventHandler(menuItem3_Click);
 
             // The colour and text are set from the current mode at creation, so the strip is
             // correct before the first Update.
@@ -89,14 +89,14 @@ namespace AllaRia2
             base.Update();
         }
                 
-        private void Changestatus(object sender, EventArgs e)
+        private void menuItem3_Click(object sender, EventArgs e)
         {
             // StartProc.GoOnline decides the new mode. ChangeStatus is raised only if
             // Program.offline really changed, but the strip is redrawn either way.
-            var oldOnline = Program.offline;
+            var wasOffline = Program.offline;
             StartProc.GoOnline();
 
-            if (oldOnline != Program.offline)
+            if (wasOffline != Program.offline)
             {
                 OnChangeStatus(EventArgs.Empty);
             }
@@ -112,7 +112,7 @@ namespace AllaRia2
             }
         }
 
-        private void lblOffline_Click(object sender, EventArgs e)
+        private void StatusBar_Click(object sender, EventArgs e)
         {
             LinkLabel label = (LinkLabel)sender;
             // A click opens the mode menu at a fixed offset. The sender is cast to LinkLabel, so

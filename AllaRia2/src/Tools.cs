@@ -31,7 +31,7 @@ namespace AllaRia2
             // These fields are only filled when this method runs; until then they stay empty.
             IMEI = Program.Info.GetIMEI();
             SN = Program.Info.GetSerialNumber();
-            DeviceInfo ORG = Infrastructure.StartProc.GetRegInfo();
+            DeviceInfo regInfo = Infrastructure.StartProc.GetRegInfo();
             Assembly a =
             Assembly.LoadFrom("\\Windows\\Scanner\\Scanner.dll");
             string scVer = a.GetName().Version.ToString();
@@ -40,7 +40,7 @@ namespace AllaRia2
             return string.Format("Model: {0}\r\nIMEI: {1}\r\nSN: {2}\r\nВерсия ПО: {3}\r\nScanner: {7}\r\nЗарегистрирована на:\r\n{4}\r\nИНН: {5}\r\nКПП: {6}",
                 Info.GetModel(), Info.GetIMEI(), Info.GetSerialNumber(), 
                 Assembly.GetExecutingAssembly().GetName().Version.ToString(),
-                ORG.OrgName, ORG.OrgINN, ORG.OrgKPP, scVer);
+                regInfo.OrgName, regInfo.OrgINN, regInfo.OrgKPP, scVer);
         }
 
 

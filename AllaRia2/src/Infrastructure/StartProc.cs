@@ -220,13 +220,13 @@ namespace AllaRia2.Infrastructure
 
         private static void SendOfflineData(ProgressBar pb)
         {
-            DataTable rows = Program.db.getOfflineRecords();
+            DataTable checks = Program.db.getOfflineRecords();
             if (pb != null)
             {
-                pb.Maximum = rows.Rows.Count;
+                pb.Maximum = checks.Rows.Count;
                 pb.Value = 0;
             }
-            foreach (DataRow row in rows.Rows)
+            foreach (DataRow row in checks.Rows)
             {
                 new MarkRequest(row).GetMarkInfo();
                 if (pb != null)

@@ -12,9 +12,9 @@ namespace AllaRia2.UI
 
             listView1.View = View.Details;
             //Инициализируем список.
-            listView1.Columns.Add("Запрос", (int)40, HorizontalAlignment.Left);
+            listView1.Columns.Add("Запрос", 40, HorizontalAlignment.Left);
             // A width of -2 asks the list view to size the column to its header.
-            listView1.Columns.Add("Информация", (int)0- 2, HorizontalAlignment.Left);
+            listView1.Columns.Add("Информация", -2, HorizontalAlignment.Left);
         }
 
         private void frmArchive_Load(object sender, EventArgs e) { }
@@ -53,17 +53,17 @@ namespace AllaRia2.UI
                 // Holds the record id. menuItem1_Click casts it back to int, so the "id" column
                 // must be an int.
                 item.Tag = (int)row["id"];
-                // Statuses 3 and 8 show pink, 0, 1 and 4 show light gray, and all others keep the
+                // Errors show pink, new, offline and unsent checks light gray, and all others keep the
                 // default colour.
                 switch (Convert.ToInt32(row["status"]))
                 {
-                    case 3:
-                    case 8:
+                    case (int)DBWork.checkStatus.ОшибкаПроверки:
+                    case (int)DBWork.checkStatus.Ошибка:
                         item.BackColor = System.Drawing.Color.Pink;
                         break;
-                    case 0:
-                    case 1:
-                    case 4:
+                    case (int)DBWork.checkStatus.Новый:
+                    case (int)DBWork.checkStatus.Автоном:
+                    case (int)DBWork.checkStatus.Неполучен:
                         item.BackColor =  System.Drawing.Color.LightGray;
                         break;        
                 }
@@ -72,7 +72,7 @@ namespace AllaRia2.UI
 
         /// <summary>
         /// Shows the first 16 characters of dm when it starts with "1", otherwise the first 15.
-        /// With no dm, status 2 shows the mark number and anything else shows the 26 characters of
+        /// With no dm, status Получен shows the mark number and anything else shows the 26 characters of
         /// pdf starting at index 20. Any failure, such as a string that is too short, yields
         /// "---?---".
         /// </summary>
@@ -83,7 +83,7 @@ namespace AllaRia2.UI
                 var dm = row["dm"].ToString();
                 return dm != string.Empty
                            ? dm.Substring(0, 7 + (dm.StartsWith("1") ? 9 : 8))
-                           : Convert.ToInt32(row["status"]) == 2
+                           : Convert.ToInt32(row["status"]) == (int)DBWork.checkStatus.Получен
                                  ? getMarkNumToString(Convert.ToInt32(row["nid"]))
                                  : row["pdf"].ToString().Substring(20,26);
             }
@@ -118,15 +118,15 @@ namespace AllaRia2.UI
         {
             // menuItem1 is enabled only while something is selected, so index 0 exists.
             var item = listView1.Items[listView1.SelectedIndices[0]];
-            var list = new BL.MarkRequest(Program.db.getCheck((int)item.Tag));
-            ShowResult(list);
+            var request = new BL.MarkRequest(Program.db.getCheck((int)item.Tag));
+            ShowResult(request);
         }
 
-        private void ShowResult(AllaRia2.BL.MarkRequest list)
+        private void ShowResult(AllaRia2.BL.MarkRequest request)
         {
-            frmMarkInfo Mark = new frmMarkInfo(list) {archive=true};
-            Mark.ShowDialog();
-            Mark.Dispose();
+            frmMarkInfo form = new frmMarkInfo(request) {archive=true};
+            form.ShowDialog();
+            form.Dispose();
             HistoryView();
         }
     }

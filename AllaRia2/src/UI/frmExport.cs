@@ -45,8 +45,7 @@ namespace AllaRia2.UI
                         "LOG",
                         Program.Info.GetIMEI()
                         );
-                    var file = string.Empty;
-                    file = String.Format(@"{0}\{1}.csv",AllaRia2.Infrastructure.StartProc.GetStoragePath(),title);
+                    var file = String.Format(@"{0}\{1}.csv",AllaRia2.Infrastructure.StartProc.GetStoragePath(),title);
                     try
                     { // выгрузка
                         // The file is opened for appending, so exporting to the same name again

@@ -93,7 +93,7 @@ namespace AllaRia2.UI
             // Reset on every call, so the text never holds mismatches from an earlier refresh.
             dmInfo = "Данные на марке не соответствуют данным штрихкода:\n";
 
-            if (markInfo.DM == null || markInfo.DM.ToString()==String.Empty)
+            if (markInfo.DM == null || markInfo.DM==String.Empty)
                 return true;
             
             bool com = markInfo.DM.StartsWith(markInfo.Mark.gzcode.ToString());
@@ -186,7 +186,7 @@ namespace AllaRia2.UI
 
             // Set only when the organisation was chosen here, so the protocol row is inserted once
             // and not again on reprint.
-            bool flg = false;
+            bool orgChosenHere = false;
             if (org == null)
             {
                 if (Program.ti.ov)
@@ -204,7 +204,7 @@ namespace AllaRia2.UI
                     go.Dispose();
                     Application.DoEvents();
                     go = null;
-                    flg = true;
+                    orgChosenHere = true;
                 }
             }
 
@@ -278,7 +278,7 @@ namespace AllaRia2.UI
                 }
             }
 
-            if (flg)
+            if (orgChosenHere)
             {
                 par = new List<SqlCeParameter>();
                 par.Add(Program.db.pa("ReqId", markInfo.CheckId));
@@ -314,8 +314,7 @@ namespace AllaRia2.UI
                 using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Pictures\Camera\USER"))
                 {
                     // -1 marks a missing value, which is removed again afterwards.
-                    object o =  rk.GetValue("Resolution", -1);
-                    oldResolution = (int)o;
+                    oldResolution = (int)rk.GetValue("Resolution", -1);
                     rk.Close();
                 }
                 using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Pictures\Camera\USER"))
@@ -439,7 +438,7 @@ namespace AllaRia2.UI
                     lblProducer.Text = String.Format("{1} {0}",
                         markInfo.Mark.Производитель,
                         (markInfo.Mark.Страна.ToLower() == "россия" ?
-                            String.Format("{0} {1}/{2}", markInfo.Mark.Регион.ToString(), markInfo.Mark.ИНН, markInfo.Mark.КПП) : markInfo.Mark.Страна.ToString()));
+                            String.Format("{0} {1}/{2}", markInfo.Mark.Регион.ToString(), markInfo.Mark.ИНН, markInfo.Mark.КПП) : markInfo.Mark.Страна));
 
                     if (markInfo.Mark.Страна.ToLower() != "россия")
                     {

@@ -42,7 +42,7 @@ namespace AllaRia2.UI {
 			//
 			InitializeComponent();
 			listView1.View = System.Windows.Forms.View.Details;
-			listView1.Columns.Add("Запрос", (int)(40), HorizontalAlignment.Left);
+			listView1.Columns.Add("Запрос", 40, HorizontalAlignment.Left);
 			listView1.Columns.Add("Информация", -2, HorizontalAlignment.Left);
 
 			pnlHistory.Visible = false;
@@ -198,11 +198,11 @@ namespace AllaRia2.UI {
 					string[] entries = { row["id"].ToString(), DisplayReq(row) };
 					System.Windows.Forms.ListViewItem li = listView1.Items.Add(new ListViewItem(entries));
 					switch(Convert.ToInt32(row["status"])) {
-						case 1:
-						case 4:
+						case (int)DBWork.checkStatus.Автоном:
+						case (int)DBWork.checkStatus.Неполучен:
 							li.BackColor = System.Drawing.Color.LightGray;
 							break;
-						case 8:
+						case (int)DBWork.checkStatus.Ошибка:
 							li.BackColor = System.Drawing.Color.Pink;
 							break;
 						default:
@@ -214,13 +214,13 @@ namespace AllaRia2.UI {
 
 		/// <summary>
 		/// With a DataMatrix present, the list shows its first 16 characters when it starts with
-		/// "1", otherwise its first 15. Without one, status 2 shows the mark number and other
+		/// "1", otherwise its first 15. Without one, status Получен shows the mark number and other
 		/// statuses show PDF417 characters 20..45.
 		/// </summary>
 		private static string DisplayReq(DataRow row) {
 			string dm = row["dm"].ToString();
 			if(dm == string.Empty) {
-				if(Convert.ToInt32(row["status"]) != 2) {
+				if(Convert.ToInt32(row["status"]) != (int)DBWork.checkStatus.Получен) {
 					return row["pdf"].ToString().Substring(20, 26);
 				} else {
 					return getMarkNumToString(Convert.ToInt32(row["nid"]));
@@ -271,7 +271,6 @@ namespace AllaRia2.UI {
 		}
 
 		private void scanner_OnScan(object sender, ScanEventArgs e) {
-			var barcodes = e.ScanDataCollection;
 			switch(e.ScanDataCollection.First().Result) {
 				case AllaRia.ScanLib.Results.E_WIAUSBMGR_NO_READ:
 					break;
@@ -354,8 +353,8 @@ namespace AllaRia2.UI {
 		/// The form stays hidden while the result dialog is open. Afterwards history is reloaded
 		/// and the scanner is set back to PDF417, so the next check starts from the first barcode.
 		/// </summary>
-		private void ShowResult(MarkRequest list) {
-			frmMarkInfo frm = new frmMarkInfo(list);
+		private void ShowResult(MarkRequest mark) {
+			frmMarkInfo frm = new frmMarkInfo(mark);
 			frm.auto = auto;
 			Hide();
 			frm.ShowDialog();

@@ -75,7 +75,7 @@ namespace AllaRia2.Infrastructure.Messaging
             // Only the receiving queue is opened with true and gets the change handler; the
             // sending queue is write-only here.
             _msgRecvQueue = new P2PMessageQueue(true, recvQueue, ALLARIA_COMMAND_MAX_MESSAGE_SIZE, ALLARIA_COMMAND_MAX_MESSAGES_COUNT);
-            _msgRecvQueue.DataOnQueueChanged += new EventHandler(_msgQueue_DataOnQueueChanged);
+            _msgRecvQueue.DataOnQueueChanged += new EventHandler(_msgRecvQueue_DataOnQueueChanged);
             _msgSendQueue = new P2PMessageQueue(false, sendQueue, ALLARIA_COMMAND_MAX_MESSAGE_SIZE, ALLARIA_COMMAND_MAX_MESSAGES_COUNT);
         }
 
@@ -134,7 +134,7 @@ namespace AllaRia2.Infrastructure.Messaging
         /// 100 ms goes back to the count check. Messages read while nobody has subscribed are
         /// dropped.
         /// </summary>
-        void _msgQueue_DataOnQueueChanged(object sender, EventArgs e)
+        void _msgRecvQueue_DataOnQueueChanged(object sender, EventArgs e)
         {
             while (_msgRecvQueue.MessagesInQueueNow > 0)
             {
