@@ -120,7 +120,7 @@ namespace AllaRia2
             if (GetDbVersion() < dbver)
             {
                 UpgradeDB(GetDbVersion());
-            };
+            }
             // UpgradeDB reports its errors with a message box and does not rethrow. This second
             // version check is what turns an incomplete upgrade into an exception.
             if (GetDbVersion() < dbver)
@@ -157,8 +157,7 @@ namespace AllaRia2
             // An existing file is deleted first, so recreating a database that failed CheckDb
             // discards everything it held.
             if (File.Exists(_dbfile)) File.Delete(_dbfile);
-            string cStr = GetCStr();
-            SqlCeEngine ce = new SqlCeEngine(cStr);
+            SqlCeEngine ce = new SqlCeEngine(GetCStr());
             ce.CreateDatabase();
             ce.Dispose();
 
@@ -606,19 +605,19 @@ namespace AllaRia2
             ppar.Add(pa("id", req_id));
             // Clearing offline takes the request out of GetOfflineRec. The flag is written as a
             // literal 1 or 0.
-            string psql = string.Format(@"update [input] set offline = 0, success = {0} where iid = @id", success ? "1" : "0"); ;
+            string psql = string.Format(@"update [input] set offline = 0, success = {0} where iid = @id", success ? "1" : "0");
             ExecNonQuery(psql, ppar.ToArray());
         }
 
         /// <summary>
         /// Получить результат
         /// </summary>
-        /// <param name="_lastRequest">Ид запроса</param>
+        /// <param name="requestId">Ид запроса</param>
         /// <returns>rsult.xml</returns>
-        internal string GetResult(int _lastRequest)
+        internal string GetResult(int requestId)
         {
             // Gives null only when res has no row for this id.
-            object obj = GetScalar(@"select resxml from res where iid = "+_lastRequest);
+            object obj = GetScalar(@"select resxml from res where iid = "+requestId);
             if (obj!=null)
                 return obj.ToString();
             return string.Empty;

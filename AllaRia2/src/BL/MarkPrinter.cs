@@ -6,10 +6,8 @@ using System.Collections;
 using System.Data;
 using System.Windows;
 using static AllaRia2.Secure;
-using System.Collections.Generic;
 using System.ServiceModel.Channels;
 using System.Security.Cryptography;
-using System.Text;
 using System.Data.SqlServerCe;
 
 namespace AllaRia2.BL
@@ -233,9 +231,9 @@ namespace AllaRia2.BL
                 offline = Convert.ToBoolean(stat["offline"]);
                 success = Convert.ToBoolean(stat["success"]);
                 error = Convert.ToBoolean(stat["err"]);
-                string doub = stat["hasDouble"].ToString();
+                string hasDouble = stat["hasDouble"].ToString();
                 // An empty hasDouble column means no earlier request and maps to 0.
-                preReqId = Convert.ToInt32(doub.Length > 0 ? doub : "0");
+                preReqId = Convert.ToInt32(hasDouble.Length > 0 ? hasDouble : "0");
                 reqDate = DateTime.Parse(stat["req_date"].ToString());
                 // A DBNull date means no response yet; resDate then keeps its default.
                 response = stat["date"].GetType() != typeof(DBNull);
@@ -369,13 +367,13 @@ namespace AllaRia2.BL
                 // Domestic stamp numbers are padded to 9 digits and foreign ones to 8, e.g.
                 // "12345" becomes "000012345" for Россия. A null Страна throws, and this line is
                 // then skipped.
-                markinfo = string.Format("Марка {0} {1}\r\n", Серия, Номер.ToString().PadLeft(Страна.ToString().ToLower() == "россия" ? 9 : 8, '0'));
+                markinfo = string.Format("Марка {0} {1}\r\n", Серия, Номер.PadLeft(Страна.ToLower() == "россия" ? 9 : 8, '0'));
             }
             catch (Exception) { }
             //Производитель
             try
             {
-                markinfo += string.Format("Производитель: {1} {0}\r\n", Производитель, (Страна.ToLower() == "россия" ? string.Format("{0} {1}/{2}", Регион.ToString(), ИНН, КПП) : Страна.ToString()));
+                markinfo += string.Format("Производитель: {1} {0}\r\n", Производитель, (Страна.ToLower() == "россия" ? string.Format("{0} {1}/{2}", Регион.ToString(), ИНН, КПП) : Страна));
             }
             catch (Exception) { }
             //Импортер - для импортных марок
@@ -403,7 +401,7 @@ namespace AllaRia2.BL
                 // out.
                 if (Номер_акта_о_браке != "--" && Номер_акта_о_браке.ToString() != string.Empty)
                 {
-                    markinfo += string.Format("\r\nБрак: Акт №{0} от {1}\r\n", Номер_акта_о_браке.ToString(), Дата_акта);
+                    markinfo += string.Format("\r\nБрак: Акт №{0} от {1}\r\n", Номер_акта_о_браке, Дата_акта);
                     markinfo += string.Format("{0}", Причина_списания);
                 }
             }
@@ -476,7 +474,7 @@ namespace AllaRia2.BL
             {
                 AllaRia2.BL.fsrar.GetMarkInfoResult result = CodeBetter.Json.Converter.Deserialize<AllaRia2.BL.fsrar.RootObject>(req["result"].ToString()).GetMarkInfoResult;
                 Mark = new MarkInfo(result.MarkData.MarkInfoResult);
-                ResultCount = (int)req["rescount"]; ;
+                ResultCount = (int)req["rescount"];
             }
             else
             {
@@ -578,7 +576,7 @@ namespace AllaRia2.BL
         }
         private bool dmValid()
         {
-            if(DM == null || DM.ToString() == string.Empty)
+            if(DM == null || DM == string.Empty)
                 return true;
 
             // A DM check passes only when the gz code prefix, the series at positions 4-6 and the

@@ -33,13 +33,13 @@ namespace AllaRia2.Controls
                                                   "Проверьте реквизиты",
                                                   "Проверьте реквизиты"};
 
-        private string[] button  = new string[] {"Продолжить","Продолжить","Готово","Готово"};
+        private string[] buttonTexts  = new string[] {"Продолжить","Продолжить","Готово","Готово"};
   
         private int step = 0;
         private int prevstep = 0;
         public Organisation Org;
         private DataTable _orglist = new DataTable();
-        private MenuItem pm;
+        private MenuItem parentMenu;
         
         public static iOrgLicClient oc = new iOrgLicClient();
 
@@ -65,11 +65,11 @@ namespace AllaRia2.Controls
         {
             get
             {
-                return this.pm;
+                return this.parentMenu;
             }
             set
             {
-                this.pm = value;
+                this.parentMenu = value;
                 // Every assignment adds another Click subscription. Assigning the same menu twice
                 // makes one click go back two steps.
                 this.ParentMenu.Click += new System.EventHandler(this.BackMenu_Click);
@@ -116,7 +116,7 @@ namespace AllaRia2.Controls
 
             // The step stops at the last index of the button texts (3). Step 3 raises OrgSelected
             // and disposes the control, so it is never left on screen.
-            if (step < button.Length - 1)
+            if (step < buttonTexts.Length - 1)
             {
                 prevstep = step;
 
@@ -230,13 +230,13 @@ namespace AllaRia2.Controls
                     System.Windows.Forms.Application.DoEvents();
                     System.Windows.Forms.Application.DoEvents();
 
-                    var lists = GetOrgListByINN(this.textBox1.Text);
+                    var licences = GetOrgListByINN(this.textBox1.Text);
                     this.button1.Enabled = true;
 
                     // Null means the service call threw. On Retry the user returns to step 0 with
                     // the number still entered. On Cancel a placeholder with OrgId 0 is also
                     // reported through OrgSelected before going back.
-                    if (lists == null)
+                    if (licences == null)
                     {
                         var result = MessageBox.Show("Ошибка получения данных с сервера!", "Ошибка",
                                             MessageBoxButtons.RetryCancel,
@@ -269,7 +269,7 @@ namespace AllaRia2.Controls
 
                     // An empty table is not an error. The user is only told there are no current
                     // licences and is sent back to step 0.
-                    if (lists.Rows.Count == 0)
+                    if (licences.Rows.Count == 0)
                     {
                         MessageBox.Show("Данная организация не имеет действующих лицензий");
                         this.prevstep = step;
@@ -279,12 +279,12 @@ namespace AllaRia2.Controls
                     }
                
                     // Удалим дубликаты по КПП, так как ФСРАР клал в таблицу то, что нужно не ему, а нам
-                    var newlist = new Dictionary<string, DataRow>();
+                    var byKpp = new Dictionary<string, DataRow>();
 
                     // One row is kept per KPP, and rows with an empty KPP share the key "--". The
                     // first row for a KPP stays unless it has IsActiveLic "0" and a later one has
                     // "1". A later active row never gives way to an inactive one.
-                    foreach (DataRow r in lists.Rows)
+                    foreach (DataRow r in licences.Rows)
                     {
                         var key = r["kpp"].ToString();
                         var vid = r["vid"].ToString();
@@ -294,16 +294,16 @@ namespace AllaRia2.Controls
                             key = "--";
                         }
                         
-                        if (!newlist.ContainsKey(key))
+                        if (!byKpp.ContainsKey(key))
                         {
-                            newlist.Add(key, r);    
+                            byKpp.Add(key, r);    
                         }
                         else
                         {
-                            if (newlist[key]["IsActiveLic"].ToString() == "0" &&
+                            if (byKpp[key]["IsActiveLic"].ToString() == "0" &&
                                 r["IsActiveLic"].ToString() == "1")
                             {
-                                newlist[key] = r;
+                                byKpp[key] = r;
                             }
                         }
                     }
@@ -329,7 +329,7 @@ namespace AllaRia2.Controls
                     // coming back from step 2 keeps the chosen branch.
                     if (listBox1.SelectedItem == null || prevstep < step)
                     {
-                        this.listBox1.DataSource = new BindingSource(newlist, null) ;
+                        this.listBox1.DataSource = new BindingSource(byKpp, null) ;
                     }
                     // Each item is a KeyValuePair: the KPP is shown, and the DataRow is the value
                     // that step 2 and the search read.
@@ -353,10 +353,10 @@ namespace AllaRia2.Controls
 
                     this.label2.Text = Org.ShortInfo();
                     this.label2.Visible = true;
-                    // c holds label2's original back colour. It is captured at the end of the
-                    // first Step call (step 0), so it is already set whenever step 2 runs. An
+                    // label2BackColor holds label2's original back colour. It is captured at the end
+                    // of the first Step call (step 0), so it is already set whenever step 2 runs. An
                     // inactive licence gets pink and disables Done.
-                    label2.BackColor = Org.LicActive ? c : Color.LightPink;
+                    label2.BackColor = Org.LicActive ? label2BackColor : Color.LightPink;
 
                     button1.Enabled = Org.LicActive;
                     button1.Focus();
@@ -379,12 +379,12 @@ namespace AllaRia2.Controls
 
             // This only happens once, while the colour is still unset, so the later pink colour is
             // never taken as the normal one.
-            if(c == default(Color))
+            if(label2BackColor == default(Color))
             {
-                c = label2.BackColor;
+                label2BackColor = label2.BackColor;
             }
 
-            this.button1.Text = this.button[this.step];
+            this.button1.Text = this.buttonTexts[this.step];
             this.label1.Text = caption[step];
         }
 
@@ -401,8 +401,7 @@ namespace AllaRia2.Controls
             {
                 // Any failure, whether network, service or device key, is turned into null.
                 // Callers cannot tell the causes apart.
-                var r = oc.GetOrgList(Program.Info.GetIMEI(), Tools.GetKey(), INN, KPP);
-                return r;
+                return oc.GetOrgList(Program.Info.GetIMEI(), Tools.GetKey(), INN, KPP);
             }
             catch (Exception)
             {
@@ -412,21 +411,16 @@ namespace AllaRia2.Controls
 
         public DataTable GetOrgByINNKPP(string Inn, string Kpp)
         {
-            var r = new DataTable();
-            r = GetOrgByInn(Inn, Kpp);
-            return r;
+            return GetOrgByInn(Inn, Kpp);
         }
 
         // Запросим список
         internal DataTable GetOrgListByINN(string INN)
         {
-            var result = new DataTable();
-
-            var r1 = GetOrgByInn(INN);
-            return r1;
+            return GetOrgByInn(INN);
         }
       
-        private Color c = new Color();
+        private Color label2BackColor = new Color();
 
         private void FindByKppPressKey(object sender, KeyPressEventArgs e)
         {
@@ -466,7 +460,7 @@ namespace AllaRia2.Controls
             {
                 // Selects the first row whose KPP starts with the typed prefix. Rows keep their
                 // list order, so earlier matches win.
-                if (((DataRow)((KeyValuePair<string, DataRow>)listBox1.Items[i]).Value)["kpp"].ToString().StartsWith(this.textBox2.Text.Trim()))
+                if (((KeyValuePair<string, DataRow>)listBox1.Items[i]).Value["kpp"].ToString().StartsWith(this.textBox2.Text.Trim()))
                 {
                     listBox1.SelectedIndex = i;
                     break;

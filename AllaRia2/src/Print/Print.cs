@@ -76,7 +76,7 @@ namespace AllaRia2.Print
             int y = 0;
 
             PrintCENET.PrintCE print1 = null;
-            double YLeftmargin = 0;
+            double yPos = 0;
 
             try
             {
@@ -176,28 +176,28 @@ namespace AllaRia2.Print
                 print1.FontSize++;
                 print1.FontBold = true;
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hCenter;
-                print1.DrawTextFlow("ЕДИНАЯ ГОСУДАРСТВЕННАЯ АВТОМАТИЗИРОВАННАЯ ИНФОРМАЦИОННАЯ СИСТЕМА", 0, YLeftmargin, pageWidth, interv + 2);
+                print1.DrawTextFlow("ЕДИНАЯ ГОСУДАРСТВЕННАЯ АВТОМАТИЗИРОВАННАЯ ИНФОРМАЦИОННАЯ СИСТЕМА", 0, yPos, pageWidth, interv + 2);
                 // The titles are drawn one point larger, so a double step leaves a blank line
                 // after each one.
-                YLeftmargin += interv * 2;
-                print1.DrawTextFlow("ПРОТОКОЛ ЗАПРОСА", 0, YLeftmargin, pageWidth, interv + 2);
-                YLeftmargin += interv * 2;
+                yPos += interv * 2;
+                print1.DrawTextFlow("ПРОТОКОЛ ЗАПРОСА", 0, yPos, pageWidth, interv + 2);
+                yPos += interv * 2;
                 print1.FontSize--;
                 print1.FontBold = false;
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
-                TextTable tt = new TextTable(0, YLeftmargin, pageWidth);
+                TextTable tt = new TextTable(0, yPos, pageWidth);
                 tt.Columns.Add(new TextColumn(pageWidth * 0.7));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.3));
                 tt.AddRow(new string[] { "Дата", mr.ResultDate.ToString("dd.MM.yyyy") });
                 tt.AddRow(new string[] { "Время", mr.ResultDate.ToString("HH:mm:ss") });
                 tt.AddRow(new string[] { "Наименование организации, осуществившей запрос", Org.ShortName });
-                YLeftmargin = tt.Print(print1);
-                YLeftmargin += interv;
+                yPos = tt.Print(print1);
+                yPos += interv;
                 print1.FontSize++;
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hCenter;
                 print1.FontBold = true;
-                print1.DrawTextFlow("ФЕДЕРАЛЬНАЯ СПЕЦИАЛЬНАЯ/АКЦИЗНАЯ МАРКА", 0, YLeftmargin, pageWidth, interv + 2);
-                YLeftmargin += interv * 2;
+                print1.DrawTextFlow("ФЕДЕРАЛЬНАЯ СПЕЦИАЛЬНАЯ/АКЦИЗНАЯ МАРКА", 0, yPos, pageWidth, interv + 2);
+                yPos += interv * 2;
                 print1.FontSize--;
                 print1.FontBold = false;
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
@@ -205,7 +205,7 @@ namespace AllaRia2.Print
                 // The comparison rows that slice the DataMatrix are shown only when a DataMatrix
                 // was scanned that is long enough to hold the series and number.
                 bool DMvalid = mr.DM != null && mr.DM.Length >= 7 + (mr.DM.StartsWith("1") ? 9 : 8);
-                tt = new TextTable(0, YLeftmargin, pageWidth);
+                tt = new TextTable(0, yPos, pageWidth);
                 tt.Columns.Add(new TextColumn(pageWidth * 0.12));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.77));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.11));
@@ -226,17 +226,17 @@ namespace AllaRia2.Print
                 // a mismatch, whatever it contains.
                 tt.AddRow(new string[] { "Штрихкод", mr.Pdf417, string.IsNullOrEmpty(mr.Mark.Штрихкод) ? "Совпадает" : "Не совпадает" });
                 
-                YLeftmargin = tt.Print(print1);
-                YLeftmargin += interv;
+                yPos = tt.Print(print1);
+                yPos += interv;
                 print1.FontSize += 0.5;
                 print1.FontBold = true;
-                print1.DrawAlignedText(string.Format("ИНФОРМАЦИЯ ОБ АЛКОГОЛЬНОЙ ПРОДУКЦИИ,"), print1.PageWidth / 2, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
-                YLeftmargin += interv;
+                print1.DrawAlignedText("ИНФОРМАЦИЯ ОБ АЛКОГОЛЬНОЙ ПРОДУКЦИИ,", print1.PageWidth / 2, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+                yPos += interv;
                 print1.FontSize -= 0.5;
-                print1.DrawAlignedText("оклееной федеральной специальной/акцизной маркой зафиксированная в ЕГАИС", print1.PageWidth / 2, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
-                YLeftmargin += interv * 2;
+                print1.DrawAlignedText("оклееной федеральной специальной/акцизной маркой зафиксированная в ЕГАИС", print1.PageWidth / 2, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+                yPos += interv * 2;
                 print1.FontBold = false;
-                tt = new TextTable(0, YLeftmargin, pageWidth);
+                tt = new TextTable(0, yPos, pageWidth);
                 tt.Columns.Add(new TextColumn(pageWidth * 0.04));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.30));
                 tt.Columns.Add(new TextColumn(pageWidth * 0.57));
@@ -283,21 +283,21 @@ namespace AllaRia2.Print
                 // When the registry barcode is empty, the scanned PDF417 is shown in its place,
                 // consistent with the match rule above.
                 tt.AddRow(new string[] { "4.4", "Штрих код", string.IsNullOrEmpty(mr.Mark.Штрихкод) ? mr.Pdf417 : mr.Mark.Штрихкод, string.IsNullOrEmpty(mr.Mark.Штрихкод) ? "Совпадает" : "Не совпадает" });
-                YLeftmargin = tt.Print(print1);
-                YLeftmargin += interv;
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Результат проверки детектором спецзащиты: ", GetDetectorRes(SecurPar));
-                YLeftmargin += interv * 3;
+                yPos = tt.Print(print1);
+                yPos += interv;
+                yPos = PrintTextLine(print1, yPos, interv, "Результат проверки детектором спецзащиты: ", GetDetectorRes(SecurPar));
+                yPos += interv * 3;
                 print1.FontBold = true;
 
                 string footText = "Сервис позволяет проверить факт фиксации информации в системе ЕГАИС. Подлинность федеральной специальной марки возможно определить специализированными приборами, рекомендованными ФГУП \"Гознак\"";
-                double YFotterTextheight = print1.GetTextFlowHeight(footText, pageWidth);
+                double footTextHeight = print1.GetTextFlowHeight(footText, pageWidth);
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hCenter;
-                print1.DrawTextFlow(footText, 0, YLeftmargin, pageWidth, YFotterTextheight);
-                YLeftmargin += YFotterTextheight + interv;
+                print1.DrawTextFlow(footText, 0, yPos, pageWidth, footTextHeight);
+                yPos += footTextHeight + interv;
                 print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
                 // The photo pages below restart at the top, so this extra offset only matters if
                 // nothing follows.
-                YLeftmargin += 100;
+                yPos += 100;
 
                 if (BL.AppSettings.PrintPhoto)
                 {
@@ -305,35 +305,35 @@ namespace AllaRia2.Print
                     // Each photo page repeats the report header and the stamp comparison, so the
                     // page stands on its own.
                     print1.StartPage();
-                    YLeftmargin = 0;
+                    yPos = 0;
                     print1.FontSize++;
                     print1.FontBold = true;
                     print1.TextHorAlign = PrintCENET.TextHorAlign.hCenter;
-                    print1.DrawTextFlow("ЕДИНАЯ ГОСУДАРСТВЕННАЯ АВТОМАТИЗИРОВАННАЯ ИНФОРМАЦИОННАЯ СИСТЕМА", 0, YLeftmargin, pageWidth, interv + 2);
-                    YLeftmargin += interv * 2;
-                    print1.DrawTextFlow("ФОТОГРАФИИ К ПРОТОКОЛУ ЗАПРОСА", 0, YLeftmargin, pageWidth, interv + 2);
-                    YLeftmargin += interv * 2;
+                    print1.DrawTextFlow("ЕДИНАЯ ГОСУДАРСТВЕННАЯ АВТОМАТИЗИРОВАННАЯ ИНФОРМАЦИОННАЯ СИСТЕМА", 0, yPos, pageWidth, interv + 2);
+                    yPos += interv * 2;
+                    print1.DrawTextFlow("ФОТОГРАФИИ К ПРОТОКОЛУ ЗАПРОСА", 0, yPos, pageWidth, interv + 2);
+                    yPos += interv * 2;
                     print1.FontSize--;
                     print1.FontBold = false;
                     print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
-                    tt = new TextTable(0, YLeftmargin, pageWidth);
+                    tt = new TextTable(0, yPos, pageWidth);
                     tt.Columns.Add(new TextColumn(pageWidth * 0.7));
                     tt.Columns.Add(new TextColumn(pageWidth * 0.3));
                     tt.AddRow(new string[] { "Дата", mr.ResultDate.ToString("dd.MM.yyyy") });
                     tt.AddRow(new string[] { "Время", mr.ResultDate.ToString("HH:mm:ss") });
                     tt.AddRow(new string[] { "Наименование организации, осуществившей запрос", Org.ShortName });
-                    YLeftmargin = tt.Print(print1);
-                    YLeftmargin += interv;
+                    yPos = tt.Print(print1);
+                    yPos += interv;
                     print1.FontSize++;
                     print1.TextHorAlign = PrintCENET.TextHorAlign.hCenter;
                     print1.FontBold = true;
-                    print1.DrawTextFlow("ФЕДЕРАЛЬНАЯ СПЕЦИАЛЬНАЯ/АКЦИЗНАЯ МАРКА", 0, YLeftmargin, pageWidth, interv + 2);
-                    YLeftmargin += interv * 2;
+                    print1.DrawTextFlow("ФЕДЕРАЛЬНАЯ СПЕЦИАЛЬНАЯ/АКЦИЗНАЯ МАРКА", 0, yPos, pageWidth, interv + 2);
+                    yPos += interv * 2;
                     print1.FontSize--;
                     print1.FontBold = false;
                     print1.TextHorAlign = PrintCENET.TextHorAlign.hLeft;
 
-                    tt = new TextTable(0, YLeftmargin, pageWidth);
+                    tt = new TextTable(0, yPos, pageWidth);
                     tt.Columns.Add(new TextColumn(pageWidth * 0.12));
                     tt.Columns.Add(new TextColumn(pageWidth * 0.77));
                     tt.Columns.Add(new TextColumn(pageWidth * 0.11));
@@ -348,16 +348,16 @@ namespace AllaRia2.Print
                     }
                     tt.AddRow(new string[] { "Штрихкод", mr.Pdf417, string.IsNullOrEmpty(mr.Mark.Штрихкод) ? "Совпадает" : "Не совпадает" });
                     
-                    YLeftmargin = tt.Print(print1);
-                    YLeftmargin += interv * 2;
+                    yPos = tt.Print(print1);
+                    yPos += interv * 2;
 
-                    YLeftmargin = PrintImage("Фото этикетки", storePath + string.Format("/Capture_{0}_front.jpg", mr.CheckId), print1, YLeftmargin, interv, imgSize);
+                    yPos = PrintImage("Фото этикетки", storePath + string.Format("/Capture_{0}_front.jpg", mr.CheckId), print1, yPos, interv, imgSize);
                     // Forcing a collection between the two photos releases the first bitmap's
                     // memory before the second is decoded, and DoEvents keeps the UI responsive in
                     // between.
                     GC.Collect();
                     Application.DoEvents();
-                    YLeftmargin = PrintImage("Фото марки", storePath + string.Format("/Capture_{0}_mark.jpg", mr.CheckId), print1, YLeftmargin, interv, imgSize);
+                    yPos = PrintImage("Фото марки", storePath + string.Format("/Capture_{0}_mark.jpg", mr.CheckId), print1, yPos, interv, imgSize);
                 }
             }
             else
@@ -390,8 +390,7 @@ namespace AllaRia2.Print
 
             foreach (double colPosition in colPos)
             {
-                double p = (double)colPosition;
-                print.DrawLine(p, y, p, y + rowInterval * rows);
+                print.DrawLine(colPosition, y, colPosition, y + rowInterval * rows);
             }
 
         }
@@ -410,7 +409,7 @@ namespace AllaRia2.Print
             double FontSize = 8;   // размер шрифта
             int x = 0;   // отступы
             int y = 0;
-            double YLeftmargin = 0;     // позиция поля для печати
+            double yPos = 0;     // позиция поля для печати
             int interv = 12;     // межстрочный интервал
 
 
@@ -423,66 +422,66 @@ namespace AllaRia2.Print
             print1.StartPage();
             print1.FontSize = FontSize;
 
-            print1.DrawAlignedText("ПРИЛОЖЕНИЕ К ПРОТОКОЛУ ПРОВЕРКИ № ___________", print1.PageWidth / 2, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
-            YLeftmargin += interv;
+            print1.DrawAlignedText("ПРИЛОЖЕНИЕ К ПРОТОКОЛУ ПРОВЕРКИ № ___________", print1.PageWidth / 2, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+            yPos += interv;
 
             // The header shows the IMEI from index 11 to its end, so the IMEI must have at least
             // 11 characters.
             string H2 = string.Format("{0} | {1} | {2}", Program.ti.Fio, DateTime.Now.ToString(), imei.Substring(11));
-            print1.DrawAlignedText(H2, print1.PageWidth / 2, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
-            YLeftmargin += interv;
-            YLeftmargin += print1.GetTextHeight("header");
+            print1.DrawAlignedText(H2, print1.PageWidth / 2, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+            yPos += interv;
+            yPos += print1.GetTextHeight("header");
 
             if (Program.CheckedOrg != null)
             {
-                YLeftmargin = PrintTextMultiLine(string.Format("Проверяемая организация: {0}",Program.CheckedOrg.ShortName), print1, 0, YLeftmargin, interv);
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, string.Format("ИНН/КПП: {0}/{1}",Program.CheckedOrg.INN, Program.CheckedOrg.KPP));
+                yPos = PrintTextMultiLine(string.Format("Проверяемая организация: {0}",Program.CheckedOrg.ShortName), print1, 0, yPos, interv);
+                yPos = PrintTextLine(print1, yPos, interv, string.Format("ИНН/КПП: {0}/{1}",Program.CheckedOrg.INN, Program.CheckedOrg.KPP));
             }
 
-            YLeftmargin += print1.GetTextHeight("header");
+            yPos += print1.GetTextHeight("header");
             print1.LineColor = Color.Black;
             print1.LineWidth = 1;
-            print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-            YLeftmargin += 2;
+            print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+            yPos += 2;
 
-            print1.DrawText(string.Format("Запрос № {0} от {1}", mr.CheckId, mr.CheckDate.ToString("dd.MM.yyyy HH:mm:ss")), 0, YLeftmargin);
-            YLeftmargin += interv;
+            print1.DrawText(string.Format("Запрос № {0} от {1}", mr.CheckId, mr.CheckDate.ToString("dd.MM.yyyy HH:mm:ss")), 0, yPos);
+            yPos += interv;
 
-            print1.DrawText(string.Format("Операция: {0}", "Сканирование"), 0, YLeftmargin);
-            YLeftmargin += interv;
+            print1.DrawText("Операция: Сканирование", 0, yPos);
+            yPos += interv;
             
             string str = "";
 
-            print1.DrawText("PDF417", 0, YLeftmargin);
-            YLeftmargin += interv;
+            print1.DrawText("PDF417", 0, yPos);
+            yPos += interv;
             print1.FontBold = true;
-            YLeftmargin = PrintTextMultiLine(mr.Pdf417, print1, 0, YLeftmargin, interv);
+            yPos = PrintTextMultiLine(mr.Pdf417, print1, 0, yPos, interv);
             print1.FontBold = false;
 
             double width = 0;
-            YLeftmargin += interv;
-            str = string.Format("{0} ", "DataMatrix");
-            print1.DrawText(str, width, YLeftmargin);
+            yPos += interv;
+            str = "DataMatrix ";
+            print1.DrawText(str, width, yPos);
             width += print1.GetTextWidth(str);
             print1.FontBold = true;
-            print1.DrawText(mr.DM, width, YLeftmargin);
+            print1.DrawText(mr.DM, width, yPos);
             print1.FontBold = false;
             
-            YLeftmargin += interv;
+            yPos += interv;
             print1.LineColor = Color.Black;
             print1.LineWidth = 1;
-            print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-            YLeftmargin += 2;
+            print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+            yPos += 2;
             // The response time and its separator appear only when the request status is
             // "received".
             if (mr.Status == DBWork.checkStatus.Получен)
             {
-                print1.DrawText(string.Format("Ответ получен: {0}", mr.ResultDate.ToString("dd.MM.yyyy HH:mm:ss")), 0, YLeftmargin);
-                YLeftmargin += interv;
+                print1.DrawText(string.Format("Ответ получен: {0}", mr.ResultDate.ToString("dd.MM.yyyy HH:mm:ss")), 0, yPos);
+                yPos += interv;
                 print1.LineColor = Color.Black;
                 print1.LineWidth = 1;
-                print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-                YLeftmargin += 2;
+                print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+                yPos += 2;
             }
 
 
@@ -492,95 +491,95 @@ namespace AllaRia2.Print
                 print1.FontBold = true;
                 // The number is left-padded with zeros to 9 digits for "россия" (case-insensitive)
                 // and to 8 otherwise. For example, "12345" becomes "000012345" or "00012345".
-                print1.DrawAlignedText(string.Format("{0} {1}", mr.Mark.Серия, mr.Mark.Номер.PadLeft((mr.Mark.Страна.ToLower() == "россия"? 9 : 8),'0')), print1.PageWidth / 4 - 5, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+                print1.DrawAlignedText(string.Format("{0} {1}", mr.Mark.Серия, mr.Mark.Номер.PadLeft((mr.Mark.Страна.ToLower() == "россия"? 9 : 8),'0')), print1.PageWidth / 4 - 5, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
                 print1.FontBold = false;
                 print1.FontSize = FontSize;
-                YLeftmargin = PrintTextMultiLine(mr.Mark.Тип_марки, print1, print1.PageWidth / 2, YLeftmargin, interv);
-                YLeftmargin += interv * 2;
+                yPos = PrintTextMultiLine(mr.Mark.Тип_марки, print1, print1.PageWidth / 2, yPos, interv);
+                yPos += interv * 2;
                 print1.LineColor = Color.Black;
                 print1.LineWidth = 1;
-                print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-                YLeftmargin += 2;
+                print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+                yPos += 2;
 
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Марка выдана: ", mr.Mark.Организация);
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "ИНН/КПП: ", string.Format(" {0}/{1}", mr.Mark.ИНН, mr.Mark.КПП));
+                yPos = PrintTextLine(print1, yPos, interv, "Марка выдана: ", mr.Mark.Организация);
+                yPos = PrintTextLine(print1, yPos, interv, "ИНН/КПП: ", string.Format(" {0}/{1}", mr.Mark.ИНН, mr.Mark.КПП));
 
                 print1.LineColor = Color.Black;
                 print1.LineWidth = 1;
-                print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-                YLeftmargin += 2;
+                print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+                yPos += 2;
 
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Номер заявки на штрихкодирование: ", mr.Mark.Номер_заявки);
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Дата нанесения информации на марку: ", mr.Mark.Дата_печати.ToString("dd.MM.yyyy"));
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Код вида алкогольной продукции: ", mr.Mark.вид_продукции.ToString());
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Наименование алкогольной продукции:");
+                yPos = PrintTextLine(print1, yPos, interv, "Номер заявки на штрихкодирование: ", mr.Mark.Номер_заявки);
+                yPos = PrintTextLine(print1, yPos, interv, "Дата нанесения информации на марку: ", mr.Mark.Дата_печати.ToString("dd.MM.yyyy"));
+                yPos = PrintTextLine(print1, yPos, interv, "Код вида алкогольной продукции: ", mr.Mark.вид_продукции.ToString());
+                yPos = PrintTextLine(print1, yPos, interv, "Наименование алкогольной продукции:");
                 print1.FontBold = true;
                 print1.FontSize = 12;
                 // The product line reads as name, strength, volume. For example, "Водка, 40%,
                 // 0.5л.".
-                YLeftmargin = PrintTextMultiLine(string.Format("{0}, {2}%, {1}л.", mr.Mark.Продукция, mr.Mark.Емкость.ToString("#0.###"), mr.Mark.крепость.ToString("#0.###")), print1, 0, YLeftmargin, 15);
+                yPos = PrintTextMultiLine(string.Format("{0}, {2}%, {1}л.", mr.Mark.Продукция, mr.Mark.Емкость.ToString("#0.###"), mr.Mark.крепость.ToString("#0.###")), print1, 0, yPos, 15);
                 print1.FontSize = FontSize;
                 print1.FontBold = false;
-                YLeftmargin += 4;
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Производитель: ", mr.Mark.Производитель);
+                yPos += 4;
+                yPos = PrintTextLine(print1, yPos, interv, "Производитель: ", mr.Mark.Производитель);
                 // The return value is not stored, so the Регион text below is drawn on the same
                 // line, 10 points to the right of the measured width of the country text. The line
                 // feed for both comes after that.
-                PrintTextLine(print1, YLeftmargin, interv, "Страна происхождения: ", mr.Mark.Страна);
+                PrintTextLine(print1, yPos, interv, "Страна происхождения: ", mr.Mark.Страна);
                 if (mr.Mark.Страна.ToLower() == "россия")
-                    PrintTextLine(print1, print1.GetTextWidth(string.Format("{0} {1}", "Страна происхождения: ", mr.Mark.Страна)) + 10, YLeftmargin, interv, "Регион: ", mr.Mark.Регион);
-                YLeftmargin += interv;
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Организация, производившая штрихкодирование:");
+                    PrintTextLine(print1, print1.GetTextWidth(string.Format("{0} {1}", "Страна происхождения: ", mr.Mark.Страна)) + 10, yPos, interv, "Регион: ", mr.Mark.Регион);
+                yPos += interv;
+                yPos = PrintTextLine(print1, yPos, interv, "Организация, производившая штрихкодирование:");
                 print1.FontBold = true;
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, mr.Mark.Печатал);
+                yPos = PrintTextLine(print1, yPos, interv, mr.Mark.Печатал);
                 print1.FontBold = false;
 
                 print1.LineColor = Color.Black;
                 print1.LineWidth = 1;
-                print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-                YLeftmargin += 2;
+                print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+                yPos += 2;
 
                 // "--" in Номер_акта_о_браке marks the absence of a defect act. Only then is "не
                 // найдена" printed and the act details skipped.
-                YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, string.Format("Информация о браке: {0}", mr.Mark.Номер_акта_о_браке == "--" ? "не найдена" : ""));
+                yPos = PrintTextLine(print1, yPos, interv, string.Format("Информация о браке: {0}", mr.Mark.Номер_акта_о_браке == "--" ? "не найдена" : ""));
                 if (mr.Mark.Номер_акта_о_браке != "--")
                 { 
-                    YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Номер акта об браке: ", mr.Mark.Номер_акта_о_браке);
-                    YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Дата акта о браке: ", mr.Mark.Дата_акта.ToShortDateString());
-                    YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Причина списания: ", mr.Mark.Причина_списания);
-                    YLeftmargin += interv;
+                    yPos = PrintTextLine(print1, yPos, interv, "Номер акта об браке: ", mr.Mark.Номер_акта_о_браке);
+                    yPos = PrintTextLine(print1, yPos, interv, "Дата акта о браке: ", mr.Mark.Дата_акта.ToShortDateString());
+                    yPos = PrintTextLine(print1, yPos, interv, "Причина списания: ", mr.Mark.Причина_списания);
+                    yPos += interv;
                 }
                 else
-                    YLeftmargin += interv * 4;
+                    yPos += interv * 4;
             }
             else 
             {
                 print1.FontSize = 12;
                 print1.FontBold = true;
-                print1.DrawAlignedText("ИНФОРМАЦИЯ О МАРКЕ НЕ НАЙДЕНА", print1.PageWidth / 2, YLeftmargin, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
+                print1.DrawAlignedText("ИНФОРМАЦИЯ О МАРКЕ НЕ НАЙДЕНА", print1.PageWidth / 2, yPos, PrintCENET.TextHorAlign.hCenter, PrintCENET.TextVertAlign.vTop);
                 print1.FontBold = false;
                 print1.FontSize = FontSize;
                 // This reserves room for the 12 pt "not found" heading.
-                YLeftmargin += 32;
+                yPos += 32;
             }
 
             print1.LineColor = Color.Black;
             print1.LineWidth = 1;
-            print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-            YLeftmargin += 2;
+            print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+            yPos += 2;
 
             float imgSize = 3.75F;
 
-            YLeftmargin = PrintImage("Фото этикетки", storePath + string.Format("/Capture_{0}_front.jpg", mr.CheckId), print1, YLeftmargin, interv, imgSize);
+            yPos = PrintImage("Фото этикетки", storePath + string.Format("/Capture_{0}_front.jpg", mr.CheckId), print1, yPos, interv, imgSize);
             GC.Collect();
             Application.DoEvents();
-            YLeftmargin = PrintImage("Фото марки", storePath + string.Format("/Capture_{0}_mark.jpg", mr.CheckId), print1, YLeftmargin, interv, imgSize);
+            yPos = PrintImage("Фото марки", storePath + string.Format("/Capture_{0}_mark.jpg", mr.CheckId), print1, yPos, interv, imgSize);
 
-            YLeftmargin += interv;
-            YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Результат проверки детектором спецзащиты: ", GetDetectorRes(SecurPar));
+            yPos += interv;
+            yPos = PrintTextLine(print1, yPos, interv, "Результат проверки детектором спецзащиты: ", GetDetectorRes(SecurPar));
             // "Не проводилась" is shown when there are no results, no mark, or a null checksum
             // field. "1" or "true" (any case) means passed. Any other value means error.
-            YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Проверка контрольной суммы марки: ", mr.ResultCount == 0 || mr.Mark == null || mr.Mark.Валидность_контрольной_суммы == null ? "Не проводилась" : mr.Mark.Валидность_контрольной_суммы == "1" || mr.Mark.Валидность_контрольной_суммы.ToLower() == "true" ? "Прошла" : "Ошибка" );
+            yPos = PrintTextLine(print1, yPos, interv, "Проверка контрольной суммы марки: ", mr.ResultCount == 0 || mr.Mark == null || mr.Mark.Валидность_контрольной_суммы == null ? "Не проводилась" : mr.Mark.Валидность_контрольной_суммы == "1" || mr.Mark.Валидность_контрольной_суммы.ToLower() == "true" ? "Прошла" : "Ошибка" );
 
             string errMsg = "Данные на марке не соответствуют данным штрихкода:\n";
             // Each check counts as passed when Mark is null or no DataMatrix was scanned, so the
@@ -618,48 +617,47 @@ namespace AllaRia2.Print
                     print1.FontSize += 0.5;
                 }
                 print1.LineWidth = 2;
-                print1.DrawRect(0, YLeftmargin, print1.PageWidth, YLeftmargin + errHeight + 4);
-                YLeftmargin = PrintTextMultiLine(errMsg,print1,4, YLeftmargin + 2, interv, print1.PageWidth - 8) ;
+                print1.DrawRect(0, yPos, print1.PageWidth, yPos + errHeight + 4);
+                yPos = PrintTextMultiLine(errMsg,print1,4, yPos + 2, interv, print1.PageWidth - 8) ;
                 if(errMsg.Contains("Штрих код"))
                 {
                     print1.FontSize -= 0.5;
-                    YLeftmargin = PrintTextMultiLine(marksVal,print1,4, YLeftmargin, interv, print1.PageWidth - 8);
+                    yPos = PrintTextMultiLine(marksVal,print1,4, yPos, interv, print1.PageWidth - 8);
                     print1.FontSize += 0.5; 
                 }
-                YLeftmargin += 4;
+                yPos += 4;
             }
 
             print1.LineColor = Color.Black;
             print1.LineWidth = 1;
-            print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-            YLeftmargin += 2;
+            print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+            yPos += 2;
 
-            YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, "Подписи сторон:");
+            yPos = PrintTextLine(print1, yPos, interv, "Подписи сторон:");
             // When the one-line form "Сотрудник org: name" would be longer than 68 characters, the
             // name moves to a second line after the colon.
             string headText1 = string.Format("Сотрудник {0}:\n{1}", Program.ti.OrgName, Program.ti.Fio).Length > 68 ?
                                 string.Format("Сотрудник {0}:\n{1}", Program.ti.OrgName, Program.ti.Fio) : string.Format("Сотрудник {0}: {1}", Program.ti.OrgName, Program.ti.Fio);
-            YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, headText1);
+            yPos = PrintTextLine(print1, yPos, interv, headText1);
 
-            YLeftmargin += interv * 2;
+            yPos += interv * 2;
 
-            print1.DrawLine(10, YLeftmargin, print1.PageWidth, YLeftmargin);
+            print1.DrawLine(10, yPos, print1.PageWidth, yPos);
 
-            string headText2 = "Представитель организации: ";
-            YLeftmargin = PrintTextLine(print1, YLeftmargin, interv, headText2);
+            yPos = PrintTextLine(print1, yPos, interv, "Представитель организации: ");
 
-            YLeftmargin += interv * 2;
-            print1.DrawLine(10, YLeftmargin, print1.PageWidth, YLeftmargin);
+            yPos += interv * 2;
+            print1.DrawLine(10, yPos, print1.PageWidth, yPos);
 
-            YLeftmargin += interv * 2;
+            yPos += interv * 2;
 
             print1.LineColor = Color.Black;
             print1.LineWidth = 1;
-            print1.DrawLine(0, YLeftmargin, print1.PageWidth, YLeftmargin);
-            YLeftmargin += 2;
+            print1.DrawLine(0, yPos, print1.PageWidth, yPos);
+            yPos += 2;
 
             string footText = string.Format("Отпечатано с терминала №{0} {1}", Program.Info.GetIMEI(), DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
-            PrintTextMultiLine(footText, print1, 0, YLeftmargin, interv);
+            PrintTextMultiLine(footText, print1, 0, yPos, interv);
         }
 
         private static double PrintImage(string title, string fileName, PrintCENET.PrintCE print1, double y, int interv, double imgSize)
