@@ -86,12 +86,12 @@ static class Server
     // SOAP 1.1: the Body's first element is the XxxRequest; dispatch on SOAPAction, else on that element's name.
     static void SoapCall(HttpListenerContext ctx)
     {
-        var el = XmlReader.Create(ctx.Request.InputStream);
-        while (el.Read() && !(el.NodeType == XmlNodeType.Element && el.LocalName == "Body")) { }
-        el.Read();
-        if (el.MoveToContent() != XmlNodeType.Element) throw new Exception("No request in the SOAP Body");
+        var reader = XmlReader.Create(ctx.Request.InputStream);
+        while (reader.Read() && !(reader.NodeType == XmlNodeType.Element && reader.LocalName == "Body")) { }
+        reader.Read();
+        if (reader.MoveToContent() != XmlNodeType.Element) throw new Exception("No request in the SOAP Body");
         string action = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"', ' ');
-        string op = action.Length > 0 ? action.Substring(action.LastIndexOf('/') + 1) : el.LocalName;
+        string op = action.Length > 0 ? action.Substring(action.LastIndexOf('/') + 1) : reader.LocalName;
         var ms = new MemoryStream();
         int status = 200;
         using (var w = XmlWriter.Create(ms, new XmlWriterSettings { Encoding = Utf8 }))
@@ -100,7 +100,7 @@ static class Server
             w.WriteStartElement("s", "Body", SoapNs);
             try
             {
-                object resp = Invoke(op, el, ctx.Request.Url);
+                object resp = Invoke(op, reader, ctx.Request.Url);
                 new XmlSerializer(resp.GetType()).Serialize(w, resp);
                 Console.WriteLine("  " + op);
             }
@@ -119,15 +119,15 @@ static class Server
         Send(ctx, status, "text/xml; charset=utf-8", ms.ToArray());
     }
 
-    static T Read<T>(XmlReader el) => (T)new XmlSerializer(typeof(T)).Deserialize(el);
+    static T Read<T>(XmlReader reader) => (T)new XmlSerializer(typeof(T)).Deserialize(reader);
 
-    static object Invoke(string op, XmlReader el, Uri url)
+    static object Invoke(string op, XmlReader reader, Uri url)
     {
         switch (op)
         {
             case "RegisterDevice":
             {
-                var r = Read<RegisterDeviceRequest>(el);
+                var r = Read<RegisterDeviceRequest>(reader);
                 if (Terminal(r.IMEI) == null)
                     return new RegisterDeviceResponse(new DeviceInfo { ErrorMessage = "Терминал не найден в списке разрешённых. Обратитесь к администратору." });
                 var key = new byte[16];
@@ -138,7 +138,7 @@ static class Server
             }
             case "StartCheck":
             {
-                var r = Read<StartCheckRequest>(el);
+                var r = Read<StartCheckRequest>(reader);
                 if (r.IMEI == null || !state.Devices.ContainsKey(r.IMEI) || Terminal(r.IMEI) == null)
                     return new StartCheckResponse(new DeviceInfo { ErrorMessage = "NotFound" });
                 return new StartCheckResponse(KeyOk(r.IMEI, r.Key) ? Info(r.IMEI) : new DeviceInfo { ErrorMessage = "Access Denied" });
@@ -146,26 +146,26 @@ static class Server
             // The program asks for versions and libraries before the terminal is registered: no key check.
             case "GetVersionInfo":
             {
-                var r = Read<GetVersionInfoRequest>(el);
+                var r = Read<GetVersionInfoRequest>(reader);
                 var p = Json("product.json");
                 return new GetVersionInfoResponse(new ProductInfo { Version = (string)p["Version"], FileName = (string)p["FileName"] });
             }
             case "GetVersion":
             {
-                var r = Read<GetVersionRequest>(el);
+                var r = Read<GetVersionRequest>(reader);
                 string file = Path.Combine(DataDir, "files", Path.GetFileName(r.FileName ?? ""));
                 if (!File.Exists(file)) throw new Fault("Файл " + r.FileName + " не найден");
                 return new GetVersionResponse(File.ReadAllBytes(file));
             }
             case "GetLibURL":
             {
-                var r = Read<GetLibURLRequest>(el);
+                var r = Read<GetLibURLRequest>(reader);
                 if (Lib(r.Version) == null) throw new Fault("Библиотека " + r.Version + " не найдена");
                 return new GetLibURLResponse(url.GetLeftPart(UriPartial.Authority) + basePath + "/lib/" + Uri.EscapeDataString(r.Version));
             }
             case "UploadInfo": // its contract has no Key, so a report is taken from any terminal
             {
-                var r = Read<UploadInfoRequest>(el);
+                var r = Read<UploadInfoRequest>(reader);
                 Directory.CreateDirectory("reports");
                 string name = Path.Combine("reports", DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + "-"
                     + new string((r.IMEI ?? "").Where(char.IsLetterOrDigit).ToArray()));
@@ -178,7 +178,7 @@ static class Server
             }
             case "GetOrgList":
             {
-                var r = Read<GetOrgListRequest>(el);
+                var r = Read<GetOrgListRequest>(reader);
                 Check(r.IMEI, r.Key);
                 var all = JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(Path.Combine(DataDir, "orgs.json")));
                 var table = all.Clone();

@@ -147,7 +147,7 @@ namespace System.Data.SqlServerCe
             return c;
         }
 
-        internal static object Value(object v) { return v is long ? (object)checked((int)(long)v) : v; }
+        internal static object Value(object v) { return v is long ? checked((int)(long)v) : v; }
 
         private static string Translate(string sql)
         {
