@@ -16,7 +16,7 @@ using Xunit;
 
 namespace AllaRia.Tests
 {
-    /// <summary>The program's jobs through its screens, on the registered terminal 352000000000017 (ov on).</summary>
+    /// <summary>The program's functions through its screens, on the registered terminal 352000000000017 (ov on).</summary>
     [Collection("Program")]
     public class ScreenTests
     {
