@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace AllaRia2.UI {
 	/// <summary>
 	/// Splash form with a status line, a progress bar and a panel of icons. Each icon appears when
-	/// progress reaches one of the percentages listed in lp.
+	/// progress reaches one of the percentages listed in progressIcons.
 	/// </summary>
 	public class Loading : Form {
 		private System.Windows.Forms.MainMenu mainMenu1;
@@ -41,33 +41,33 @@ namespace AllaRia2.UI {
 		public const int WS_BORDER = 0x800000; // чёрная граница
 		public const int WS_CAPTION = 0xC00000;
 
-		private int col;
+		private int iconsPerRow;
 		private Size realSize;
 
 		public Loading() {
 			InitializeComponent();
 			// Keys are exact percentages: SetProgress(20) adds the second icon, while 15 or 60 add
 			// none. Sending the same key twice adds the icon twice.
-			lp.Add(10, imageList1.Images[0]);
-			lp.Add(20, imageList1.Images[1]);
-			lp.Add(30, imageList1.Images[2]);
-			lp.Add(40, imageList1.Images[3]);
-			lp.Add(50, imageList1.Images[4]);
-			lp.Add(80, imageList1.Images[5]);
-			lp.Add(90, imageList1.Images[6]);
-			lp.Add(100, imageList1.Images[7]);
+			progressIcons.Add(10, imageList1.Images[0]);
+			progressIcons.Add(20, imageList1.Images[1]);
+			progressIcons.Add(30, imageList1.Images[2]);
+			progressIcons.Add(40, imageList1.Images[3]);
+			progressIcons.Add(50, imageList1.Images[4]);
+			progressIcons.Add(80, imageList1.Images[5]);
+			progressIcons.Add(90, imageList1.Images[6]);
+			progressIcons.Add(100, imageList1.Images[7]);
 
 			// Integer division comes first: a working area 240 wide gives 240 / 8 * 7 = 210.
 			realSize = new Size(Screen.PrimaryScreen.WorkingArea.Width / 8 * 7, 185);
 
 			// Icons sit on a 44 px pitch. For width 210 this gives (210 - 12) / 44 = 4 per row, so
 			// the 8 icons need two rows: the panel is 8 / 2 * 44 + 10 = 186 wide and 88 high.
-			col = (realSize.Width - 12) / 44;
-			panel1.Width = col > lp.Count
-				? lp.Count * 44 + 10
-				: lp.Count / 2 * 44 + 10;
+			iconsPerRow = (realSize.Width - 12) / 44;
+			panel1.Width = iconsPerRow > progressIcons.Count
+				? progressIcons.Count * 44 + 10
+				: progressIcons.Count / 2 * 44 + 10;
 				
-			panel1.Height = col > lp.Count ? 44 : 88;
+			panel1.Height = iconsPerRow > progressIcons.Count ? 44 : 88;
 			// Centres the panel: (210 - 186) / 2 = 12.
 			panel1.Left = (realSize.Width - panel1.Width) / 2;
 			panel1.Top = 0;
@@ -143,14 +143,14 @@ namespace AllaRia2.UI {
 			Application.DoEvents();
 		}
 
-		private Dictionary<int, Image> lp = new Dictionary<int, Image>();
+		private Dictionary<int, Image> progressIcons = new Dictionary<int, Image>();
 
 		public void SetProgress(int percent, string message) {
 			SetProgress(percent);
 			SetStatus(message);
 		}
 
-		private int c;
+		private int placedIcons;
 
 		/// <summary>
 		/// percent must stay within 0..100, the range set on prgDownload in the constructor.
@@ -159,15 +159,15 @@ namespace AllaRia2.UI {
 			m_progress = percent;
 			prgDownload.Invoke(new System.EventHandler(SetProgress));
 
-			if(lp.ContainsKey(percent)) {
-				AddImage(lp[percent]);
+			if(progressIcons.ContainsKey(percent)) {
+				AddImage(progressIcons[percent]);
 			}
 		}
 
 		/// <summary>
-		/// c counts the icons placed so far. The first col icons fill the top row. Later ones go to
-		/// a second row 49 px down, shifted by half the width difference between the two rows. With
-		/// col 4 and 8 icons that shift is 0.
+		/// placedIcons counts the icons placed so far. The first iconsPerRow icons fill the top row.
+		/// Later ones go to a second row 49 px down, shifted by half the width difference between the
+		/// two rows. With iconsPerRow 4 and 8 icons that shift is 0.
 		/// </summary>
 		private void AddImage(Image img) {
 			PictureBox p = new PictureBox();
@@ -175,14 +175,14 @@ namespace AllaRia2.UI {
 			p.Size = new Size(32, 32);
 			p.Image = img;
 			panel1.Controls.Add(p);
-			if(c >= col) {
-				p.Left = 44 * (c - col) + (44 * col - 44 * (lp.Count - col)) / 2;
+			if(placedIcons >= iconsPerRow) {
+				p.Left = 44 * (placedIcons - iconsPerRow) + (44 * iconsPerRow - 44 * (progressIcons.Count - iconsPerRow)) / 2;
 				p.Top = 44 + 5;
 			} else {
-				p.Left = 44 * c;
+				p.Left = 44 * placedIcons;
 				p.Top = 5;
 			}
-			c++;
+			placedIcons++;
 			Application.DoEvents();
 		}
 
@@ -203,13 +203,13 @@ namespace AllaRia2.UI {
 			
 			// Briefly capturing the mouse makes GetCapture return this form's window handle.
 			Capture = true;
-			IntPtr pt = GetCapture();
+			IntPtr hWnd = GetCapture();
 			Capture = false;
 
 			// Adds a caption to the window style so the title bar is shown.
-			SetWindowLong(pt, GWL_STYLE, GetWindowLong(pt, GWL_STYLE) | WS_CAPTION);
+			SetWindowLong(hWnd, GWL_STYLE, GetWindowLong(hWnd, GWL_STYLE) | WS_CAPTION);
 
-			MoveWindow(pt, x, y, realSize.Width, realSize.Height, true);
+			MoveWindow(hWnd, x, y, realSize.Width, realSize.Height, true);
 		}
 
 
